@@ -1,0 +1,29 @@
+using EvlaFen.Common.BL.BO;
+using EvlaFen.Common.BL.BO.Units;
+using System.Linq;
+
+namespace EvlaFen.PellaTix.BL
+{
+    #region Units
+
+    public class Units
+    {
+        /// <summary>
+        /// Builds a bulk unit from the first default mass, time and length units; First throws if
+        /// any list has no default.
+        /// </summary>
+        public static Unit GetDefaultUnit()
+        {
+            var unit = new Unit();
+            unit.IsDefault = true;
+            unit.MeasurementType = MeasurementTypes.Bulk;
+            unit.MassUnitType = MassUnit.MassUnits.First(u => u.IsDefault);
+            unit.TimeUnitType = TimeUnit.TimeUnits.First(u => u.IsDefault);
+            unit.LengthUnitType = LengthUnit.LengthUnits.First(u => u.IsDefault);
+
+            return unit;
+        }
+    }
+
+    #endregion
+}
