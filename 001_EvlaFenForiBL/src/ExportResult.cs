@@ -1,6 +1,6 @@
 using EvlaFen.Common.ExportResults;
 using EvlaFen.Common.BL.BO; 
-using EvlaFen.Common.BL.BO.SimulationResults;
+using static EvlaFen.Common.BL.BO.SimulationResults;
 
 namespace EvlaFen.Fori.BL
 {

@@ -1,5 +1,5 @@
 using EvlaFen.Common.ExportResults;
-using EvlaFen.Common.BL.BO.SimulationResults;
+using static EvlaFen.Common.BL.BO.SimulationResults;
 
 namespace EvlaFen.PellaTix.BL
 {

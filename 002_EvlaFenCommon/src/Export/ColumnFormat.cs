@@ -1,4 +1,4 @@
-using EvlaFen.Common.BL.BO.SimulationResults;
+using static EvlaFen.Common.BL.BO.SimulationResults;
 using System;
 
 namespace EvlaFen.Common.Export

@@ -2,7 +2,7 @@ using System;
 using EvlaFen.Common.BL.BO;
 using EvlaFen.Common.ExcelFiles;
 using EvlaFen.Common.ExportResults;
-using EvlaFen.Common.BL.BO.SimulationResults;
+using static EvlaFen.Common.BL.BO.SimulationResults;
 
 namespace EvlaFen.Common.Export
 {

@@ -3,10 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
 using System.IO;
-using PdfSharp.Pdf;
-using PdfSharp.Drawing;
+using PdfSharp = PdfSharpCore;
+using PdfSharpCore.Pdf;
+using PdfSharpCore.Drawing;
 using EvlaFen.Common.BL.BO;
-using EvlaFen.Common.BL.BO.SimulationResults;
+using static EvlaFen.Common.BL.BO.SimulationResults;
 using EvlaFen.Common.ExportResults;
 
 namespace EvlaFen.Common.Export
@@ -431,8 +432,8 @@ namespace EvlaFen.Common.Export
                 File.Delete(fileName);
             }
 
-            penBlackThin = new XPen(XColor.FromKnownColor(System.Drawing.KnownColor.Black), 1);
-            penBlackWide = new XPen(XColor.FromKnownColor(System.Drawing.KnownColor.Black), 2);
+            penBlackThin = new XPen(XColor.FromKnownColor(XKnownColor.Black), 1);
+            penBlackWide = new XPen(XColor.FromKnownColor(XKnownColor.Black), 2);
             thresholdHighlighter = XBrushes.LightGreen;
             redTextBrush = XBrushes.Red;
 

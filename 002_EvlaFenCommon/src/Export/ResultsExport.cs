@@ -1,5 +1,5 @@
 using EvlaFen.Common.BL.BO;
-using EvlaFen.Common.BL.BO.SimulationResults;
+using static EvlaFen.Common.BL.BO.SimulationResults;
 using System.Linq;
 
 namespace EvlaFen.Common.Export

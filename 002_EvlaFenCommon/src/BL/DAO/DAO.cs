@@ -1,0 +1,3 @@
+namespace EvlaFen.Common.BL.DAO
+{
+}
