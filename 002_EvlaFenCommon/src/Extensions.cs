@@ -36,11 +36,13 @@ namespace EvlaFen.Common
     }
 
     /// <summary>
-    /// The value rounded to the given decimals, as a text that ParseDecimal reads back.
+    /// The value in scientific notation with the given decimals, as a text that ParseDecimal reads
+    /// back. Fluxes and concentrations are small numbers, so the decimals are those of the
+    /// mantissa: 0.0000000123456789 with 5 gives 1.23457E-008.
     /// </summary>
     public static string RoundAndFormat(decimal value, int digits)
     {
-      return Math.Round(value, digits, MidpointRounding.AwayFromZero).ToString("F" + digits, CultureInfo.CurrentCulture);
+      return value.ToString("E" + digits, CultureInfo.CurrentCulture);
     }
 
     /// <summary>

@@ -8,5 +8,7 @@ namespace EvlaFen.Common.BL.BO
     {
         Urbano = 0,
         Rurale = 1,
+        RuralAndSuburban = Rurale,
+        Rural = Rurale,
     }
 }

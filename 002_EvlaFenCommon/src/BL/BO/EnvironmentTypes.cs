@@ -8,5 +8,8 @@ namespace EvlaFen.Common.BL.BO
         Residential = 0,
         Recreational,
         IndustrialCommercial,
+        Home = Residential,
+        Industrial = IndustrialCommercial,
+        OutdoorIndustrial = IndustrialCommercial,
     }
 }

@@ -6,6 +6,9 @@ namespace EvlaFen.Common.BL.BO
     public enum MeasurementTypes
     {
         SoilGasConcentration,
-        Flux
+        Flux,
+        SI = Flux,
+        Metric = Flux,
+        Bulk = SoilGasConcentration,
     }
 }

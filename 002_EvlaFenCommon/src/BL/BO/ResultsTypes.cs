@@ -8,5 +8,7 @@ namespace EvlaFen.Common.BL.BO
         NA = 0,
         Risk = 1,
         AcceptableC = 2,
+        Fori = Risk,
+        AcceptableConcentration = AcceptableC,
     }
 }

@@ -292,10 +292,10 @@ namespace EvlaFen.Common.BL.BO
             return GetExposureParameters(false);
         }
 
-        public ExposureParameter[] GetExposureParameters(bool isAll)
+        public ExposureParameter[] GetExposureParameters(bool all)
         {
-            // When isAll is false, only parameters not tied to a chemical are returned.
-            return ExposureParameters == null ? new ExposureParameter[0] : ExposureParameters.Where(i => isAll || i.Chemical == null).Select(i => i.Clone()).ToArray();
+            // When all is false, only parameters not tied to a chemical are returned.
+            return ExposureParameters == null ? new ExposureParameter[0] : ExposureParameters.Where(i => all || i.Chemical == null).Select(i => i.Clone()).ToArray();
         }
         
         /// <summary>

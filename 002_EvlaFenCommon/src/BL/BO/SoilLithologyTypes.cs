@@ -8,6 +8,9 @@ namespace EvlaFen.Common.BL.BO
     {
         Coarse = 0,
         VeryCoarse = 1,
-        Fine = 2
+        Fine = 2,
+        clay = Coarse,
+        sand = VeryCoarse,
+        All = Fine,
     }
 }

@@ -48,7 +48,7 @@ namespace EvlaFen.Common.BL.BO.Units
         /// Matches on the exact description strings, such as "μg", "cm" and "h". Returns null when
         /// nothing matches.
         /// </summary>
-        public static Unit GetUnit(string lengthUnit, string massUnit, string timeUnit, MeasurementTypes measurementType)
+        public static Unit GetUnit(string lengthUnit, string massUnit, string timeUnit, MeasurementTypes measurementType = MeasurementTypes.SoilGasConcentration)
         {
             return Units.FirstOrDefault(u => u.LengthUnitType.Description == lengthUnit && u.MassUnitType.Description == massUnit && u.TimeUnitType.Description == timeUnit && u.MeasurementType == measurementType);
         }

@@ -1,0 +1,70 @@
+using EvlaFen.Common;
+using EvlaFen.Common.BL.BO;
+using EvlaFen.Common.BL.BO.Units;
+using System;
+using System.IO;
+using Xunit;
+
+// The simulation's master data, the texts' language and the registry are process-wide.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace EvlaFen.Tests
+{
+  /// <summary>
+  /// The shipped reference workbooks, loaded as the program loads them.
+  /// </summary>
+  static class TestData
+  {
+    public static string Workbook(string name)
+    {
+      return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", name + ".xlsx");
+    }
+
+    public static Simulation Load(Unit defaultUnit)
+    {
+      using (new CultureHandler("en-US"))
+      {
+        Simulation.MasterDefaultUnit = defaultUnit;
+        var simulation = new Simulation();
+        simulation.LoadTranslations(ExcelReader.LoadTranslations(Workbook("Translations")));
+        var chemicals = ExcelReader.LoadChemicalsDb(Workbook("IssInail"));
+        ExcelReader.LoadChemicalsExtraDb(Workbook("ExtraData"), chemicals);
+        simulation.LoadChemicals(chemicals);
+        simulation.LoadExposureParameters(ExcelReader.LoadExposureParametersDb(Workbook("Exposures")));
+        simulation.LoadSiteCharacteristics(ExcelReader.LoadSiteCharacteristicsValuesDb(Workbook("SiteChars")));
+        simulation.LoadAlpha(ExcelReader.LoadAlphaDb(Workbook("Alphas")));
+        simulation.LoadThresholdValues(ExcelReader.LoadThresholdValuesDb(Workbook("Thresholds")));
+        simulation.SaveDefaultData();
+        simulation.ResetSimulation();
+        return simulation;
+      }
+    }
+
+    public static ChemicalConfiguration Sample(Simulation simulation, string chemical, decimal value, bool indoor = true, bool outdoor = true)
+    {
+      return new ChemicalConfiguration()
+      {
+        Chemical = simulation.GetChemical(chemical),
+        SoilGasConcentration = value,
+        IsIndoor = indoor,
+        IsOutdoor = outdoor,
+        SampleLocation = "P1",
+        SampleDatetime = "2026-01-10",
+      };
+    }
+
+    public static string TempFile(string extension)
+    {
+      return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension);
+    }
+
+    /// <summary>
+    /// Runs the program's texts in Italian or English for the test.
+    /// </summary>
+    public static void UseLanguage(string culture)
+    {
+      typeof(Texts).GetMethod("SetResourcesCulture", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { culture });
+      EnumString.LoadEnumTexts();
+    }
+  }
+}
