@@ -17,6 +17,7 @@ namespace EvlaFen.Tests
   {
     public static string Workbook(string name)
     {
+      // The registry names the ISS-INAIL workbook IssInail and the others as their files.
       return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", name + ".xlsx");
     }
 
