@@ -54,6 +54,15 @@ namespace EvlaFen.Tests
       };
     }
 
+    /// <summary>
+    /// The same value up to the rounding of the decimal operations.
+    /// </summary>
+    public static void Near(double expected, decimal? actual)
+    {
+      Assert.True(actual.HasValue);
+      Assert.InRange((double)actual.Value / expected, 0.999999, 1.000001);
+    }
+
     public static string TempFile(string extension)
     {
       return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension);
