@@ -176,9 +176,20 @@ namespace EvlaFen.Common
             string docsRegistrationGuideIta, docsRegistrationGuideEng;
             string docsUsersManualIta, docsUsersManualEng;
             string docsReleaseNotesIta, docsReleaseNotesEng;
+            // The table calls are waited on synchronously. Without the caller's synchronization
+            // context their continuations run on the thread pool, so a wait on the UI thread
+            // cannot deadlock.
+            var synchronizationContext = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
             try {
                 var storageCredentials = new StorageCredentials(sasToken);
-                var storageAccount = new CloudStorageAccount(storageCredentials, storageName, null, true);
+                // The appSettings value ConfigTableEndpoint, when present, points the table
+                // service at that endpoint (the emulator on this machine) instead of the storage
+                // account named storageName.
+                string tableEndpoint = System.Configuration.ConfigurationManager.AppSettings["ConfigTableEndpoint"];
+                var storageAccount = string.IsNullOrWhiteSpace(tableEndpoint)
+                    ? new CloudStorageAccount(storageCredentials, storageName, null, true)
+                    : new CloudStorageAccount(storageCredentials, null, null, new StorageUri(new Uri(tableEndpoint)), null);
                 var tableClient = storageAccount.CreateCloudTableClient();
                 var tableConfig = tableClient.GetTableReference("Configuration");
 
@@ -240,6 +251,8 @@ namespace EvlaFen.Common
             } catch ( Exception ex ) {
                 Logging.LogError(new LogException(ex).GetLogMessage());
                 throw new UserMessageException("Errore nella lettura delle configurazioni dell'applicazione.");
+            } finally {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(synchronizationContext);
             }
 
             _DocsRegistrationGuideEng = docsRegistrationGuideEng;
