@@ -31,7 +31,7 @@ namespace EvlaFen.Common
                 var serializer = new JavaScriptSerializer();
                 var respData = serializer.Deserialize<OutputData>(resp);
                 if (respData != null && respData.Code == "0") {
-                    messages = ((object[])respData.Value).Cast<string>().ToArray();
+                    messages = ((System.Collections.IEnumerable)respData.Value).Cast<string>().ToArray(); // object[] on .NET, ArrayList on Mono
                 }
             } catch (Exception ex) {
                 Logging.LogWarning(new LogException(ex).GetLogMessage());

@@ -10,6 +10,14 @@ namespace EvlaFen.Common
         private static Configuration _Current;
 
         /// <summary>
+        /// The appSettings value ConfigTableEndpoint: when present, the table service is reached
+        /// there (the emulator on this machine) instead of at the storage account named by the
+        /// storage name. Read once, before anything loads System.Web, which on Mono replaces the
+        /// application's settings with a web site's.
+        /// </summary>
+        private static readonly string TableEndpoint = System.Configuration.ConfigurationManager.AppSettings["ConfigTableEndpoint"];
+
+        /// <summary>
         /// Gets the singleton instance
         /// </summary>
         public static Configuration Current
@@ -183,13 +191,9 @@ namespace EvlaFen.Common
             System.Threading.SynchronizationContext.SetSynchronizationContext(null);
             try {
                 var storageCredentials = new StorageCredentials(sasToken);
-                // The appSettings value ConfigTableEndpoint, when present, points the table
-                // service at that endpoint (the emulator on this machine) instead of the storage
-                // account named storageName.
-                string tableEndpoint = System.Configuration.ConfigurationManager.AppSettings["ConfigTableEndpoint"];
-                var storageAccount = string.IsNullOrWhiteSpace(tableEndpoint)
+                var storageAccount = string.IsNullOrWhiteSpace(TableEndpoint)
                     ? new CloudStorageAccount(storageCredentials, storageName, null, true)
-                    : new CloudStorageAccount(storageCredentials, null, null, new StorageUri(new Uri(tableEndpoint)), null);
+                    : new CloudStorageAccount(storageCredentials, null, null, new StorageUri(new Uri(TableEndpoint)), null);
                 var tableClient = storageAccount.CreateCloudTableClient();
                 var tableConfig = tableClient.GetTableReference("Configuration");
 
