@@ -4,12 +4,27 @@ using EvlaFen.Common.BL.BO.Units;
 using System;
 using System.IO;
 using Xunit;
+using Xunit.Abstractions;
 
 // The simulation's master data, the texts' language and the registry are process-wide.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("EvlaFen.Tests.EmailFirst", "EvlaFen.Tests")]
 
 namespace EvlaFen.Tests
 {
+  /// <summary>
+  /// Once Mono's System.Web is loaded (the activation encodes its request with HttpUtility), the
+  /// tests' AppDomain reads its settings from a web configuration instead of the test's config.
+  /// The e-mail test reads them, so it runs first.
+  /// </summary>
+  public class EmailFirst : ITestCollectionOrderer
+  {
+    public System.Collections.Generic.IEnumerable<ITestCollection> OrderTestCollections(System.Collections.Generic.IEnumerable<ITestCollection> testCollections)
+    {
+      return System.Linq.Enumerable.OrderBy(testCollections, c => c.DisplayName.Contains("EmailTests") ? 0 : 1);
+    }
+  }
+
   /// <summary>
   /// The shipped reference workbooks, loaded as the program loads them.
   /// </summary>
