@@ -1,6 +1,9 @@
 using System;
 using System.Windows.Forms;
 
+// The tests drive the navigator's file operations without their file dialogs.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("EvlaFen.Tests")]
+
 namespace EvlaFen.Fori
 {
     static class Program
