@@ -178,7 +178,20 @@ namespace EvlaFen.Fori
             lblSampleDate.Text = Texts.Get("Fori.Navigator.SampleDate");
             btnExportExcel.Text = Texts.Get("Fori.Navigator.ExportExcel");
             btnExportPdf.Text = Texts.Get("Fori.Navigator.ExportPdf");
+            SetHeaders(gridChemicals, "Fori.ExportChemicals.ColumnChemical", null, "Fori.ExportChemicals.ColumnIndoor", "Fori.ExportChemicals.ColumnOutdoor", "Fori.ExportChemicals.ColumnSamplePoint", "Fori.ExportChemicals.ColumnSampleDate");
+            SetHeaders(gridSiteCharacteristics, "ExportExcel.SiteCharacteristics.ColumnSiteCharacteristic", "Fori.Navigator.Location", "Fori.Navigator.ColumnEnvironment", "ExportExcel.SiteCharacteristics.ColumnValue", "ExportExcel.SiteCharacteristics.ColumnUnit");
+            SetHeaders(gridExposureParameters, "Fori.Navigator.ColumnParameter", "Fori.ExportChemicals.ColumnChemical", "Fori.Navigator.ColumnEnvironment", "Fori.Navigator.ColumnSubtype", "ExportExcel.SiteCharacteristics.ColumnValue", "ExportExcel.SiteCharacteristics.ColumnUnit");
             RefreshPages();
+        }
+
+        /// <summary>
+        /// Column headers from Texts; a null key leaves the header to RefreshPages.
+        /// </summary>
+        private static void SetHeaders(DataGridView grid, params string[] keys)
+        {
+            for (int i = 0; i < keys.Length; i++)
+                if (keys[i] != null)
+                    grid.Columns[i].HeaderText = Texts.Get(keys[i]);
         }
 
         #region OPERATIONS: Input

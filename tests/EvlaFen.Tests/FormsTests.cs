@@ -67,6 +67,9 @@ namespace EvlaFen.Tests
       Assert.True(UiTest.Field<ToolStripMenuItem>(form, "ingleseToolStripMenuItem").Checked);
       Assert.False(UiTest.Field<ToolStripMenuItem>(form, "italianoToolStripMenuItem").Checked);
       Assert.Equal("en-US", WindowsRegistry.Current.GetValue<string>(WindowsRegistry.RegKey_SelectedLanguage));
+      // The navigator's own captions follow.
+      var navigator = UiTest.Field<CtrSimulationNavigator>(form, "ctrSimulationNavigator1");
+      Assert.Equal("Location", UiTest.Field<Label>(navigator, "lblLocation").Text);
       form.Dispose();
 
       // The next start comes up in English.
