@@ -1,6 +1,7 @@
 using EvlaFen.Common;
 using EvlaFen.Fori;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -89,11 +90,63 @@ namespace EvlaFen.Tests
     }
 
     [Fact]
-    public void ExitClosesTheWindow()
+    public void ExportLogsWritesEveryLogFile()
     {
       var form = NewForm1("en-US", 1);
-      UiTest.Field<ToolStripMenuItem>(form, "exitToolStripMenuItem").PerformClick();
-      Assert.True(form.IsDisposed || !form.Visible);
+      Logging.LogError("first message of the export");
+      string target = TestData.TempFile(".txt");
+      var dialogs = UiTest.Answering(() => UiTest.Click(form, "esportaFileDiLogToolStripMenuItem"), shown =>
+      {
+        if (shown.GetType().Name.Contains("MessageBox"))
+          return false;
+        // The file dialog: the user types the target file and saves.
+        var controls = Descendants(shown).ToList();
+        controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = target;
+        controls.OfType<Button>().First(b => b.Text == "Save").PerformClick();
+        return true;
+      });
+      Assert.Contains(dialogs, d => d.Contains(Texts.Get("Fori.Forms.Form1.ExportLogsOk")));
+      string exported = System.IO.File.ReadAllText(target);
+      Assert.Contains("File name: Log_", exported);
+      Assert.Contains("first message of the export", exported);
+      form.Dispose();
+    }
+
+    static System.Collections.Generic.IEnumerable<Control> Descendants(Control control)
+    {
+      foreach (Control child in control.Controls)
+      {
+        yield return child;
+        foreach (Control descendant in Descendants(child))
+          yield return descendant;
+      }
+    }
+
+    [Fact]
+    public void ExitAsksWhileASimulationRuns()
+    {
+      var form = NewForm1("en-US", 1);
+      // A window whose handle exists, without the start's registration check.
+      Assert.NotEqual(System.IntPtr.Zero, form.Handle);
+      var navigator = UiTest.Field<CtrSimulationNavigator>(form, "ctrSimulationNavigator1");
+      navigator.LoadPage();
+      UiTest.Field<ComboBox>(navigator, "cmbLocation").SelectedItem = Common.BL.BO.LocationTypes.Indoor;
+      UiTest.Field<ComboBox>(navigator, "cmbEnvironmentIndoor").SelectedItem = Common.BL.BO.EnvironmentTypes.Residential;
+      typeof(CtrSimulationNavigator).GetMethod("btnRun_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(navigator, new object[] { null, null });
+      Assert.True(navigator.IsSimulationRunning());
+
+      var dialogs = UiTest.Answering(() => UiTest.Click(form, "exitToolStripMenuItem"), shown =>
+      {
+        Descendants(shown).OfType<Button>().First(b => b.Text == "No").PerformClick();
+        return true;
+      });
+      Assert.Contains(dialogs, d => d.Contains(Texts.Get("Fori.Forms.Form1.ConfirmExit")));
+      Assert.False(form.IsDisposed);
+
+      while (navigator.IsSimulationRunning())
+        Application.DoEvents();
+      Assert.Empty(UiTest.Answering(() => UiTest.Click(form, "exitToolStripMenuItem")));
+      Assert.True(form.IsDisposed);
     }
   }
 }
