@@ -257,7 +257,7 @@ namespace EvlaFen.Fori
             // Open document in native PDF viewer
             try
             {
-                Process.Start(new ProcessStartInfo(documentPath));
+                Process.Start(GetOpenDocumentInfo(documentPath));
             }
             catch (Exception ex)
             {
@@ -406,7 +406,7 @@ namespace EvlaFen.Fori
             // Open document in native PDF viewer
             try
             {
-                Process.Start(new ProcessStartInfo(documentPath));
+                Process.Start(GetOpenDocumentInfo(documentPath));
             }
             catch (Exception ex)
             {
@@ -429,13 +429,24 @@ namespace EvlaFen.Fori
             // Open document in native PDF viewer
             try
             {
-                Process.Start(new ProcessStartInfo(documentPath));
+                Process.Start(GetOpenDocumentInfo(documentPath));
             }
             catch (Exception ex)
             {
                 EvlaFen.Common.Logging.LogError(new LogException(ex).GetLogMessage());
                 MessageBox.Show(Texts.Get("UI.Forms.CannotOpenDocumentUpdateConfiguration"), "", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
+        }
+
+        /// <summary>
+        /// The shell opens the document. Mono's shell execute opens no document on Linux, so
+        /// there the desktop's opener (xdg-open) is handed the path.
+        /// </summary>
+        private static ProcessStartInfo GetOpenDocumentInfo(string documentPath)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                return new ProcessStartInfo("xdg-open", "\"" + documentPath + "\"") { UseShellExecute = false };
+            return new ProcessStartInfo(documentPath);
         }
 
         /// <summary>

@@ -102,11 +102,32 @@ namespace EvlaFen.Tests
     }
 
     [Fact]
-    public void HelpWithoutADocumentAsksToUpdateTheConfiguration()
+    public void HelpOpensTheConfiguredDocumentOrAsksToUpdateTheConfiguration()
     {
       LoadConfiguration("en-US");
       WindowsRegistry.Current.SetValue<string>(WindowsRegistry.RegKey_SelectedLanguage, "en-US");
       var form = new Form1();
+
+      // The desktop's opener of this test records the document it is given.
+      string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+      System.IO.Directory.CreateDirectory(folder);
+      string opened = System.IO.Path.Combine(folder, "opened.txt");
+      System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + opened + "\n");
+      System.Diagnostics.Process.Start("chmod", "+x " + System.IO.Path.Combine(folder, "xdg-open")).WaitForExit();
+      string path = Environment.GetEnvironmentVariable("PATH");
+      Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
+      try
+      {
+        Assert.Empty(UiTest.Answering(() => UiTest.Click(form, "manualeDusoToolStripMenuItem")));
+        for (int i = 0; i < 50 && !System.IO.File.Exists(opened); i++)
+          System.Threading.Thread.Sleep(100);
+        Assert.Equal("http://127.0.0.1:8089/docs/UserManual.html", System.IO.File.ReadAllText(opened).Trim());
+      }
+      finally
+      {
+        Environment.SetEnvironmentVariable("PATH", path);
+      }
+
       typeof(Configuration).GetField("_DocsReleaseNotesEng", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Configuration.Current, null);
       var dialogs = UiTest.Answering(() => UiTest.Click(form, "dettagliDeiRilasciToolStripMenuItem"));
       Assert.Contains(dialogs, d => d.Contains(Texts.Get("UI.Forms.CannotOpenDocumentUpdateConfiguration")));
