@@ -83,12 +83,12 @@ namespace EvlaFen.Fori
             NewSimulation();
         }
 
+        /// <summary>
+        /// A missing or unreadable workbook makes its loader throw.
+        /// </summary>
         private static string Workbook(string registryValue)
         {
-            string fileName = WindowsRegistry.Current.GetValue<string>(registryValue);
-            if (!ExcelReader.TestOpenFile(fileName))
-                throw new FileNotFoundException(registryValue, fileName);
-            return fileName;
+            return WindowsRegistry.Current.GetValue<string>(registryValue);
         }
 
         /// <summary>
@@ -208,7 +208,8 @@ namespace EvlaFen.Fori
             SetItems(cmbEnvironmentIndoor, environments, _Simulation.EnvironmentIndoor);
             SetItems(cmbEnvironmentOutdoor, environments, _Simulation.EnvironmentOutdoor);
             SetItems(cmbEnvironmentOffsite, environments, _Simulation.EnvironmentOutdoorOffsite);
-            SetItems(cmbUnit, Unit.GetUnits(MeasurementTypes.Flux), _Simulation.CurrentUnit == null ? null : Unit.GetUnits(MeasurementTypes.Flux).FirstOrDefault(u => u.Description == _Simulation.CurrentUnit.Description));
+            Unit[] units = Unit.GetUnits(MeasurementTypes.Flux);
+            SetItems(cmbUnit, units, units.FirstOrDefault(u => u.Description == _Simulation.CurrentUnit?.Description));
             SetItems(cmbResultsLocation, new object[] { ResultsLocation.Indoor, ResultsLocation.Outdoor, ResultsLocation.OutdoorOffsite }, cmbResultsLocation.SelectedItem is ResultsLocation ? cmbResultsLocation.SelectedItem : ResultsLocation.Indoor);
 
             gridChemicals.Rows.Clear();
