@@ -88,8 +88,8 @@ namespace EvlaFen.Tests
     /// </summary>
     public static void UseLanguage(string culture)
     {
-      typeof(Texts).GetMethod("SetResourcesCulture", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { culture });
-      EnumString.LoadEnumTexts();
+      TestRegistry.Ensure();
+      Languages.SetLanguage(culture);
     }
   }
 }
