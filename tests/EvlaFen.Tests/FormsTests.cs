@@ -62,9 +62,11 @@ namespace EvlaFen.Tests
     {
       var form = NewForm1("it-IT", 1);
       Assert.Equal("Esci", UiTest.Field<ToolStripMenuItem>(form, "exitToolStripMenuItem").Text);
+      Assert.Equal("EvlaFen Fori", form.Text);
 
       UiTest.Click(form, "ingleseToolStripMenuItem");
       Assert.Equal("Exit", UiTest.Field<ToolStripMenuItem>(form, "exitToolStripMenuItem").Text);
+      Assert.Equal("EvlaFen Fori", form.Text);
       Assert.True(UiTest.Field<ToolStripMenuItem>(form, "ingleseToolStripMenuItem").Checked);
       Assert.False(UiTest.Field<ToolStripMenuItem>(form, "italianoToolStripMenuItem").Checked);
       Assert.Equal("en-US", WindowsRegistry.Current.GetValue<string>(WindowsRegistry.RegKey_SelectedLanguage));

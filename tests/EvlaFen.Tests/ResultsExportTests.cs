@@ -80,6 +80,11 @@ namespace EvlaFen.Tests
       Assert.Equal("Benzene", excel.GetValues(2, 1)[0]);
       excel.SetWorksheet("Indoor_CAcc_Lithology");
       Assert.Equal("Benzene", excel.GetValues(2, 1)[0]);
+      // Benzene at 0.05 is above its acceptable concentration below the slab: YES under "exceeded".
+      excel.SetWorksheet("Indoor_CAcc_Depth");
+      int exceeded = System.Array.IndexOf(excel.GetValues(1, 10), "Acceptable concentration exceeded");
+      Assert.True(exceeded > 0);
+      Assert.Equal(Texts.YES, excel.GetValues(2, 10)[exceeded]);
 
       string pdfFile = TestData.TempFile(".pdf");
       new Pdf(null, null, simulation, new EvlaFen.PellaTix.BL.ExportResult())
