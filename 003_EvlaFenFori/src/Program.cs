@@ -16,7 +16,22 @@ namespace EvlaFen.Fori
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new Form1());
+            Run(new Form1());
+        }
+
+        /// <summary>
+        /// Runs the main window. Unregistered, its Load closes it, and Mono's run loop, which goes
+        /// on showing the window after Load, then finds it disposed: the program has simply ended.
+        /// </summary>
+        internal static void Run(Form1 form)
+        {
+            try
+            {
+                Application.Run(form);
+            }
+            catch (ObjectDisposedException) when (form.IsDisposed)
+            {
+            }
         }
     }
 }

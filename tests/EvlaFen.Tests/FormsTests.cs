@@ -29,8 +29,8 @@ namespace EvlaFen.Tests
       Assert.Equal("File", UiTest.Field<ToolStripMenuItem>(form, "fileToolStripMenuItem").Text);
       Assert.True(UiTest.Field<ToolStripMenuItem>(form, "ingleseToolStripMenuItem").Checked);
 
-      // Mono's Show goes on after Load has closed the form, and then finds it disposed.
-      var dialogs = UiTest.Answering(() => Assert.Throws<System.ObjectDisposedException>(() => form.Show()));
+      // The program's own run: Load closes the form, and the run ends with no exception.
+      var dialogs = UiTest.Answering(() => Program.Run(form));
       Assert.Contains(dialogs, d => d.StartsWith("FormActivation: ") && d.Contains("Access code"));
       Assert.True(form.IsDisposed);
       Assert.Equal(System.Drawing.Color.FromArgb(221, 249, 219), form.BackColor);
