@@ -667,7 +667,7 @@ namespace EvlaFen.Fori
             this.cmbSamplePoint = new System.Windows.Forms.ComboBox();
             this.lblSampleDate = new System.Windows.Forms.Label();
             this.cmbSampleDate = new System.Windows.Forms.ComboBox();
-            this.gridResults = NewGrid(new Point(10, 75), new Size(1100, 400), true);
+            this.gridResults = NewGrid(new Point(10, 75), new Size(1110, 530), true);
             this.btnExportExcel = new System.Windows.Forms.Button();
             this.btnExportPdf = new System.Windows.Forms.Button();
             this.worker = new System.ComponentModel.BackgroundWorker();
@@ -681,6 +681,11 @@ namespace EvlaFen.Fori
             this.tabPages.Controls.Add(this.tabInput);
             this.tabPages.Controls.Add(this.tabResults);
             this.tabPages.Dock = System.Windows.Forms.DockStyle.Fill;
+            // The designer sizes of the pages, from which their anchored controls keep their
+            // distances; the input page scrolls where the window is shorter than its content.
+            this.tabPages.Size = new System.Drawing.Size(1140, 640);
+            this.tabInput.Size = this.tabResults.Size = new System.Drawing.Size(1133, 615);
+            this.tabInput.AutoScroll = true;
             // 
             // tabInput: location, environments and unit
             // 
@@ -729,6 +734,8 @@ namespace EvlaFen.Fori
             this.btnSaveExposureParameters.Location = new System.Drawing.Point(920, 440);
             this.btnSaveExposureParameters.Size = new System.Drawing.Size(180, 25);
             this.btnSaveExposureParameters.Click += new System.EventHandler(this.btnSaveExposureParameters_Click);
+            foreach (Button button in new[] { this.btnExportChemicals, this.btnImportChemicals, this.btnExportSiteCharacteristics, this.btnImportSiteCharacteristics, this.btnSaveExposureParameters })
+                button.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
             this.tabInput.Controls.AddRange(new System.Windows.Forms.Control[] {
             this.lblChemicals, this.gridChemicals, this.btnExportChemicals, this.btnImportChemicals,
             this.lblSiteCharacteristics, this.gridSiteCharacteristics, this.btnExportSiteCharacteristics, this.btnImportSiteCharacteristics,
@@ -756,6 +763,7 @@ namespace EvlaFen.Fori
             this.btnExportPdf.Location = new System.Drawing.Point(810, 38);
             this.btnExportPdf.Size = new System.Drawing.Size(150, 25);
             this.btnExportPdf.Click += new System.EventHandler(this.btnExportPdf_Click);
+            this.gridResults.Anchor |= System.Windows.Forms.AnchorStyles.Bottom;
             this.tabResults.Controls.AddRange(new System.Windows.Forms.Control[] {
             this.btnRun, this.gridResults, this.btnExportExcel, this.btnExportPdf});
             // 

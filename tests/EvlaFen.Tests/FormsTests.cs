@@ -125,6 +125,30 @@ namespace EvlaFen.Tests
     }
 
     [Fact]
+    public void NavigatorControlsLieWithinTheirPagesAtTheDefaultSize()
+    {
+      var form = NewForm1("en-US", 1);
+      var navigator = UiTest.Field<CtrSimulationNavigator>(form, "ctrSimulationNavigator1");
+      // As the registered start shows it: the navigator fills the window at its default size.
+      navigator.Dock = DockStyle.Fill;
+      Assert.NotEqual(System.IntPtr.Zero, form.Handle);
+      var tabs = UiTest.Field<TabControl>(navigator, "tabPages");
+      Assert.NotEqual(System.IntPtr.Zero, tabs.Handle);
+      foreach (TabPage page in tabs.TabPages)
+      {
+        var grids = page.Controls.OfType<DataGridView>().ToList();
+        foreach (Control control in page.Controls.OfType<Button>().Concat<Control>(grids))
+        {
+          // The input page scrolls: its display area is as tall as its content.
+          Assert.True(page.DisplayRectangle.Contains(control.Bounds), page.Text + ": " + control.Text + " " + control.Bounds + " outside " + page.DisplayRectangle);
+          Assert.DoesNotContain(grids, grid => control is Button && grid.Bounds.IntersectsWith(control.Bounds));
+        }
+        Assert.All(grids, grid => Assert.True(grid.Right <= page.ClientSize.Width, page.Text + ": grid " + grid.Bounds));
+      }
+      form.Dispose();
+    }
+
+    [Fact]
     public void ExitAsksWhileASimulationRuns()
     {
       var form = NewForm1("en-US", 1);
