@@ -137,12 +137,12 @@ namespace EvlaFen.Tests
       foreach (TabPage page in tabs.TabPages)
       {
         var grids = page.Controls.OfType<DataGridView>().ToList();
-        foreach (Control control in page.Controls.OfType<Button>().Concat<Control>(grids))
-        {
-          // The input page scrolls: its display area is as tall as its content.
+        var buttons = page.Controls.OfType<Button>().ToList();
+        // The input page scrolls: its display area is as tall as its content.
+        foreach (Control control in buttons.Concat<Control>(grids))
           Assert.True(page.DisplayRectangle.Contains(control.Bounds), page.Text + ": " + control.Text + " " + control.Bounds + " outside " + page.DisplayRectangle);
-          Assert.DoesNotContain(grids, grid => control is Button && grid.Bounds.IntersectsWith(control.Bounds));
-        }
+        foreach (Button button in buttons)
+          Assert.DoesNotContain(grids, grid => grid.Bounds.IntersectsWith(button.Bounds));
         Assert.All(grids, grid => Assert.True(grid.Right <= page.ClientSize.Width, page.Text + ": grid " + grid.Bounds));
       }
       form.Dispose();
