@@ -137,16 +137,15 @@ namespace EvlaFen.Fori.BL
         private decimal CalculateAdf()
         {
             // Get adf calculation input parameters.
-            double area = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite.Value && c.SiteCharacteristicType == SiteCharacteristicTypes.AreaUsedForPopulationExposureCalculation).Value;
+            double area = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.AreaUsedForPopulationExposureCalculation).Value;
             // First throws InvalidOperationException when no offsite outdoor row of this type
-            // exists. Because the Location test runs first, IsOffsite.Value only throws for
-            // outdoor rows whose IsOffsite is null.
-            double L_1_wind = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite.Value && c.SiteCharacteristicType == SiteCharacteristicTypes.MixingAreaHeight).Value;
-            double dair = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite.Value && c.SiteCharacteristicType == SiteCharacteristicTypes.DistanceBetweenSourceAndPopulationUsedForDirectAdfCalculation).Value;
-            string athmosfericStabilityClass = _Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite.Value && c.SiteCharacteristicType == SiteCharacteristicTypes.AthmosfericStabilityClass).ValueText;
-            string dispersionEnvironmentDescription = _Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite.Value && c.SiteCharacteristicType == SiteCharacteristicTypes.DispersionEnvironment).ValueText;
+            // exists. An outdoor row whose IsOffsite is null counts as onsite.
+            double L_1_wind = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.MixingAreaHeight).Value;
+            double dair = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.DistanceBetweenSourceAndPopulationUsedForDirectAdfCalculation).Value;
+            string athmosfericStabilityClass = _Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.AthmosfericStabilityClass).ValueText;
+            string dispersionEnvironmentDescription = _Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.DispersionEnvironment).ValueText;
             // DispersionEnvironment.Get resolves the free-text description stored in ValueText.
-            // Its Type decides whether the rural/suburban table or the other table is used.
+            // Its Type decides whether the urban table or the rural one is used.
             DispersionEnvironment dispersionEnvironment = DispersionEnvironment.Get(dispersionEnvironmentDescription);            
             // Get adf.
             decimal adf = GetAdf(dair, area, L_1_wind, athmosfericStabilityClass, dispersionEnvironment);
@@ -164,7 +163,7 @@ namespace EvlaFen.Fori.BL
             // formula runs with those fallback values.
             double calpha = 1;     // lenght of the plume until reaching the injury at the completely presumed breadth of the source and until x consentrations, m
             double palpha = 1;     // standard deviation of the vertical turbulent term of the fume, m
-            if (dispersionEnvironment.Type == DispersionEnvironmentTypes.RuralAndSuburban)
+            if (dispersionEnvironment.Type == DispersionEnvironmentTypes.Urbano)
             {
                 // Class letters are compared with exact, case-sensitive string matching, so "d" or
                 // " D" falls back to the values of 1.
@@ -172,7 +171,7 @@ namespace EvlaFen.Fori.BL
                 {
                     case "A":
                     case "B":
-                        // For example, a rural class D source with x = 100 gives calpha = 100 *
+                        // For example, an urban class D source with x = 100 gives calpha = 100 *
                         // 0.16 / sqrt(1.04) ≈ 15.69 and palpha = 100 * 0.14 / sqrt(1.03) ≈ 13.79.
                         calpha = x * 0.32 * Math.Pow(1 + x * 0.0004, -0.5);
                         palpha = x * 0.24 * Math.Pow(1 + x * 0.001, -0.5);
@@ -218,7 +217,7 @@ namespace EvlaFen.Fori.BL
                         break;
                     case "F":
                         calpha = x * 0.04 * Math.Pow(1 + x * 0.0001, -0.5);
-                        palpha = x * 0.16 * Math.Pow(1 + x * 0.0003, -1.0);
+                        palpha = x * 0.016 * Math.Pow(1 + x * 0.0003, -1.0);
                         break;
                 }
             }

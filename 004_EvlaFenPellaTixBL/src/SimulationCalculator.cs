@@ -171,13 +171,12 @@ namespace EvlaFen.PellaTix.BL
 		private decimal CalculateAdf()
 		{
 			// All five inputs come from the off-site outdoor site characteristics. First throws if
-			// any of them is missing, and IsOffsite.Value throws if that flag is null on an item
-			// the filter reaches.
-			var L_1_wind = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite.Value && c.SiteCharacteristicType == SiteCharacteristicTypes.LEvaluation).Value;
-			var dair = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite.Value && c.SiteCharacteristicType == SiteCharacteristicTypes.DistanceIndoors).Value;
-			var L = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite.Value && c.SiteCharacteristicType == SiteCharacteristicTypes.BuildingWidth).Value;
-			var athmosfericStabilityClass = _Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite.Value && c.SiteCharacteristicType == SiteCharacteristicTypes.AthmosfericStabilityClass).ValueText;
-			var distanceIndoors = _Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite.Value && c.SiteCharacteristicType == SiteCharacteristicTypes.DispersionEnvironment).ValueText;
+			// any of them is missing. An item whose IsOffsite flag is null counts as on-site.
+			var L_1_wind = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.LEvaluation).Value;
+			var dair = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.DistanceIndoors).Value;
+			var L = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.BuildingWidth).Value;
+			var athmosfericStabilityClass = _Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.AthmosfericStabilityClass).ValueText;
+			var distanceIndoors = _Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.DispersionEnvironment).ValueText;
 
 			// The dispersion environment (rural or otherwise) is looked up from its stored text
 			// and selects which set of sigma coefficients GetAdf uses.
@@ -206,9 +205,9 @@ namespace EvlaFen.PellaTix.BL
 			var sigma_y = 1d;
 			var sigma_z = 1d;
 
-			// Rural coefficients. Classes A and B share one formula, as do E and F. Each sigma
+			// Urban coefficients. Classes A and B share one formula, as do E and F. Each sigma
 			// grows almost linearly with x, damped by the (1 + k·x)^-0.5 term.
-			if (dispersionEnvironment.Type == DispersionEnvironmentTypes.Rural)
+			if (dispersionEnvironment.Type == DispersionEnvironmentTypes.Urbano)
 			{
 				switch (athmosfericStabilityClass)
 				{
@@ -234,9 +233,9 @@ namespace EvlaFen.PellaTix.BL
 			}
 			else
 			{
-				// Any environment that is not rural takes this branch. Every class A to F has its
-				// own coefficients here, and E and F use an exponent of -1 instead of -0.5 for
-				// sigma_z.
+				// Rural coefficients: any environment that is not urban takes this branch. Every
+				// class A to F has its own coefficients here, and E and F use an exponent of -1
+				// instead of -0.5 for sigma_z.
 				switch (athmosfericStabilityClass)
 				{
 					case "A":
@@ -261,7 +260,7 @@ namespace EvlaFen.PellaTix.BL
 						break;
 					case "F":
 						sigma_y = ((x) * 0.04) * (Math.Pow(1 + ((x) * 0.0001), -0.5));
-						sigma_z = ((x) * 0.16) * (Math.Pow(1 + ((x) * 0.0003), -1));
+						sigma_z = ((x) * 0.016) * (Math.Pow(1 + ((x) * 0.0003), -1));
 						break;
 				}
 			}

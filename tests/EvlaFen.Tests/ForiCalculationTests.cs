@@ -78,14 +78,13 @@ namespace EvlaFen.Tests
     public void IndustrialOffsiteRiskWithTheAdfAndCriticalLevels()
     {
       var simulation = NewSimulation();
-      simulation.AddSelectedChemical(TestData.Sample(simulation, "Toluene", 30m));
+      simulation.AddSelectedChemical(TestData.Sample(simulation, "Toluene", 6.5m));
       simulation.AddSelectedChemical(TestData.Sample(simulation, "Benzene", 0.0000002m));
       var toluene = Run(simulation, LocationTypes.Outdoor, true, "Toluene");
 
-      // ADF at 100 m, rural class D: sigma-y and sigma-z of the plume, 45 m source, 2 m mixing.
-      double x = 100, cy = x * 0.16 / Math.Sqrt(1 + x * 0.0004), cz = x * 0.14 / Math.Sqrt(1 + x * 0.0003);
-      double adf = 45 * 2 * 2 * Math.Exp(-(2.0 * 2) / (2 * cz * cz)) / (2 * Math.PI * cy * cz);
-      double air = 30 * 45 / (2.25 * 2) * adf;
+      // ADF at 100 m, rural class D: sigma-y and sigma-z of the plume over open country.
+      double x = 100, adf = TestData.Adf(x * 0.08 / Math.Sqrt(1 + x * 0.0001), x * 0.06 / Math.Sqrt(1 + x * 0.0015));
+      double air = 6.5 * 45 / (2.25 * 2) * adf;
       TestData.Near(air, toluene.IndustrialRisk.CAria);
       TestData.Near(air * 7 * 250 * 25 / (25 * Year) / 5, toluene.IndustrialRisk.HiIntense);
       TestData.Near(air * 0.5 * 250 * 25 / (25 * Year) / 5, toluene.IndustrialRisk.HiSedentary);
@@ -99,6 +98,11 @@ namespace EvlaFen.Tests
       var benzene = Run(simulation, LocationTypes.Outdoor, true, "Benzene");
       Assert.True(benzene.IndustrialRisk.RIntense > benzene.IndustrialRisk.RSedentary);
       Assert.Equal(benzene.IndustrialRisk.IsRAcceptable, benzene.IndustrialRisk.RCriticals == "");
+
+      // Class F at 1000 m: the narrowest rural plume.
+      TestData.OffsiteSite(simulation, "F", 1000);
+      x = 1000;
+      TestData.Near(6.5 * 45 / (2.25 * 2) * TestData.Adf(x * 0.04 / Math.Sqrt(1 + x * 0.0001), x * 0.016 / (1 + x * 0.0003)), Run(simulation, LocationTypes.Outdoor, true, "Toluene").IndustrialRisk.CAria);
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using EvlaFen.Common.BL.BO;
 using EvlaFen.PellaTix.BL;
+using System;
 using System.Linq;
 using Xunit;
 
@@ -99,6 +100,24 @@ namespace EvlaFen.Tests
       var industrial = new SimulationCalculator(simulation, LocationTypes.Indoor, ResultsTypes.AcceptableC, false).Run();
       var biodegradation = industrial.GetResultsSection(ResultsSectionTypes.BiodegradationSoil).ResultsItems.Single();
       Assert.True(biodegradation.IndustrialAcceptableC.CSedentary < biodegradation.IndustrialAcceptableC.CIntense);
+    }
+
+    /// <summary>
+    /// Off site, the air is diluted by the ADF of the plume over open country, here in class F at
+    /// 1000 m.
+    /// </summary>
+    [Fact]
+    public void OffsiteRiskIsDilutedByTheRuralAdf()
+    {
+      var simulation = NewSimulation();
+      simulation.Location = LocationTypes.Outdoor;
+      simulation.EnvironmentOutdoor = simulation.EnvironmentOutdoorOffsite = EnvironmentTypes.Residential;
+      simulation.GetSelectedChemicals().ForEach(c => { c.IsOutdoor = true; Thresholds.RefreshThresholds(c, simulation); });
+      TestData.OffsiteSite(simulation, "F", 1000);
+      var onsite = new SimulationCalculator(simulation, LocationTypes.Outdoor, ResultsTypes.Risk, false).Run().GetResultsSection(ResultsSectionTypes.Subslab).ResultsItems.Single();
+      var offsite = new SimulationCalculator(simulation, LocationTypes.Outdoor, ResultsTypes.Risk, true).Run().GetResultsSection(ResultsSectionTypes.Subslab).ResultsItems.Single();
+      double x = 1000, adf = TestData.Adf(x * 0.04 / Math.Sqrt(1 + x * 0.0001), x * 0.016 / (1 + x * 0.0003));
+      TestData.Near(adf * (double)onsite.ResidentialRecreationalRisk.HiFinal, offsite.ResidentialRecreationalRisk.HiFinal);
     }
   }
 }

@@ -3,6 +3,7 @@ using EvlaFen.Common.BL.BO;
 using EvlaFen.Common.BL.BO.Units;
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 using Xunit.Abstractions;
 
@@ -76,6 +77,27 @@ namespace EvlaFen.Tests
     {
       Assert.True(actual.HasValue);
       Assert.InRange((double)actual.Value / expected, 0.999999, 1.000001);
+    }
+
+    /// <summary>
+    /// The off-site plume in the given stability class and at the given distance. The first
+    /// outdoor on-site row loses its off-site flag, which still counts as on-site.
+    /// </summary>
+    public static void OffsiteSite(Simulation simulation, string stabilityClass, decimal distance)
+    {
+      var site = simulation.GetSiteCharacteristics();
+      site.Single(c => c.SiteCharacteristicType == SiteCharacteristicTypes.AthmosfericStabilityClass).ValueText = stabilityClass;
+      site.Single(c => c.SiteCharacteristicType == SiteCharacteristicTypes.OffsiteReceptorDistance).Value = distance;
+      site.First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == false).IsOffsite = null;
+      simulation.LoadSiteCharacteristics(site);
+    }
+
+    /// <summary>
+    /// The ADF of the shipped off-site rows (45 m source, 2 m mixing) for the plume's spreads.
+    /// </summary>
+    public static double Adf(double sigmaY, double sigmaZ)
+    {
+      return 45 * 2 * 2 * Math.Exp(-(2.0 * 2) / (2 * sigmaZ * sigmaZ)) / (2 * Math.PI * sigmaY * sigmaZ);
     }
 
     public static string TempFile(string extension)

@@ -8,7 +8,5 @@ namespace EvlaFen.Common.BL.BO
     {
         Urbano = 0,
         Rurale = 1,
-        RuralAndSuburban = Rurale,
-        Rural = Rurale,
     }
 }
