@@ -259,7 +259,6 @@ namespace EvlaFen.PellaTix.BL
             c = new ColumnFormat();
             c.HeaderText = String.Format(Texts.Get("PellaTix.Results.ResidentialAcceptableC.CFinal"), _Simulation.CurrentUnit.Description);
             c.HeaderTextMultiline = String.Format(Texts.Get("PellaTix.Results.ResidentialAcceptableC.CFinalMulti"), _Simulation.CurrentUnit.Description);
-            c.HeaderTextMultiline = c.HeaderText;
             c.Width = 190;
             c.MemberName = "ResidentialRecreationalAcceptableC.CFinal";
             // The acceptable concentration is converted with the same factor as the measured

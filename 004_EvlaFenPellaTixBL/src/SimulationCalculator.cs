@@ -884,6 +884,8 @@ namespace EvlaFen.PellaTix.BL
 					#region Step 3, 11, 21, 26
 
 					var csg = GetCsg(chemicalConfig);
+					// The limits scale with the concentration, so a zero one is taken as 1 to derive them.
+					var csgForLimits = csg != 0 ? csg : 1;
 
 					#endregion
 
@@ -907,7 +909,7 @@ namespace EvlaFen.PellaTix.BL
 
 					var atc = GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Residential);
 
-					var cmix = csg * alfa;
+					var cmix = csgForLimits * alfa;
 
 					if (_IsOffsite) // Indoor concentration off-site
 					{
@@ -1144,8 +1146,9 @@ namespace EvlaFen.PellaTix.BL
 					#region Step 31
 
 					// Risk scales linearly with csg, so csg / HI is the concentration at which the
-					// index would be exactly 1. For example, csg 50 and HI 2 give 25.
-					var resultCHp = resultChp.HasValue ? csg * 1 / resultChp.Value : (decimal?)null;
+					// index would be exactly 1. For example, csg 50 and HI 2 give 25. A csg of 0
+					// was taken as 1 above, so the limit is found for it too.
+					var resultCHp = resultChp.HasValue ? csgForLimits * 1 / resultChp.Value : (decimal?)null;
 
 					#endregion
 
@@ -1153,7 +1156,7 @@ namespace EvlaFen.PellaTix.BL
 
 					// The same scaling to the 1e-6 risk limit: csg 50 with a risk of 4e-6 gives
 					// 12.5.
-					var resultCCRASL = resultCR.HasValue ? csg * 0.000001m / resultCR.Value : (decimal?)null;
+					var resultCCRASL = resultCR.HasValue ? csgForLimits * 0.000001m / resultCR.Value : (decimal?)null;
 
 					#endregion
 
@@ -1197,6 +1200,8 @@ namespace EvlaFen.PellaTix.BL
 					#region Step 3, 11, 21, 26
 
 					var csg = GetCsg(chemicalConfig);
+					// The limits scale with the concentration, so a zero one is taken as 1 to derive them.
+					var csgForLimits = csg != 0 ? csg : 1;
 
 					#endregion
 
@@ -1220,7 +1225,7 @@ namespace EvlaFen.PellaTix.BL
 
 					var atc = GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Sedentary);
 
-					var cmix = csg * alfa;
+					var cmix = csgForLimits * alfa;
 
 					if (_IsOffsite) // Indoor concentration off-site
 					{
@@ -1466,13 +1471,13 @@ namespace EvlaFen.PellaTix.BL
 
 					// Each profile gets its own toxic and carcinogenic limit, derived by the same
 					// linear scaling as in the residential case.
-					var result_C_Ind_h_1 = result_C_h_1.HasValue ? csg * 1 / result_C_h_1.Value : (decimal?)null;
-					var result_C_Ind_h_2 = result_C_h_2.HasValue ? csg * 1 / result_C_h_2.Value : (decimal?)null;
-					var result_C_Ind_h_3 = result_C_h_3.HasValue ? csg * 1 / result_C_h_3.Value : (decimal?)null;
+					var result_C_Ind_h_1 = result_C_h_1.HasValue ? csgForLimits * 1 / result_C_h_1.Value : (decimal?)null;
+					var result_C_Ind_h_2 = result_C_h_2.HasValue ? csgForLimits * 1 / result_C_h_2.Value : (decimal?)null;
+					var result_C_Ind_h_3 = result_C_h_3.HasValue ? csgForLimits * 1 / result_C_h_3.Value : (decimal?)null;
 
-					var result_C_Ind_r_1 = result_C_r_1.HasValue ? csg * 0.000001m / result_C_r_1.Value : (decimal?)null;
-					var result_C_Ind_r_2 = result_C_r_2.HasValue ? csg * 0.000001m / result_C_r_2.Value : (decimal?)null;
-					var result_C_Ind_r_3 = result_C_r_3.HasValue ? csg * 0.000001m / result_C_r_3.Value : (decimal?)null;
+					var result_C_Ind_r_1 = result_C_r_1.HasValue ? csgForLimits * 0.000001m / result_C_r_1.Value : (decimal?)null;
+					var result_C_Ind_r_2 = result_C_r_2.HasValue ? csgForLimits * 0.000001m / result_C_r_2.Value : (decimal?)null;
+					var result_C_Ind_r_3 = result_C_r_3.HasValue ? csgForLimits * 0.000001m / result_C_r_3.Value : (decimal?)null;
 
 					#endregion
 

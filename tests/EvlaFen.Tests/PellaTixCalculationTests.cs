@@ -95,6 +95,12 @@ namespace EvlaFen.Tests
       TestData.Near(1e-6 / (0.01 * (20 * 350 * (1 + 1 + 4) + 16 * 350 * 24) / (70 * Year) * 7.8e-6 * 1000), depth.ResidentialRecreationalAcceptableC.CFinal);
       Assert.True(depth.ResidentialRecreationalAcceptableC.AcceptableExceeded);
 
+      // A sample measured at zero keeps its limit; the industrial run below is at zero too.
+      simulation.GetSelectedChemicals().ForEach(c => c.SoilGasConcentration = 0);
+      subslab = new SimulationCalculator(simulation, LocationTypes.Indoor, ResultsTypes.AcceptableC, false).Run().GetResultsSection(ResultsSectionTypes.Subslab).ResultsItems.Single();
+      TestData.Near(5 / (0.03 * 20 * 350 / Year), subslab.ResidentialRecreationalAcceptableC.CFinal);
+      Assert.False(subslab.ResidentialRecreationalAcceptableC.AcceptableExceeded);
+
       simulation.EnvironmentIndoor = EnvironmentTypes.IndustrialCommercial;
       simulation.GetSelectedChemicals().ForEach(c => Thresholds.RefreshThresholds(c, simulation));
       var industrial = new SimulationCalculator(simulation, LocationTypes.Indoor, ResultsTypes.AcceptableC, false).Run();
