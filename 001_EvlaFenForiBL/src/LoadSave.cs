@@ -177,6 +177,7 @@ namespace EvlaFen.Fori.BL
                 // The reset happens before the version check, so even a file that is handed on to
                 // another reader has already cleared the simulation.
                 simulation.ResetSimulation();
+                using (new CultureHandler("it-IT"))
                 using (StringReader sr = new StringReader(source))
                 {
                     value = sr.ReadLine();
@@ -316,6 +317,7 @@ namespace EvlaFen.Fori.BL
 
                 source = new Encryption().Decrypt(source);
                 simulation.ResetSimulation();
+                using (new CultureHandler("it-IT"))
                 using (StringReader sr = new StringReader(source))
                 {
                     value = sr.ReadLine();
@@ -456,6 +458,7 @@ namespace EvlaFen.Fori.BL
 
                 source = new Encryption().Decrypt(source);
                 simulation.ResetSimulation();
+                using (new CultureHandler("it-IT"))
                 using (StringReader sr = new StringReader(source))
                 {
                     value = sr.ReadLine();
@@ -693,6 +696,7 @@ namespace EvlaFen.Fori.BL
 
                 source = new Encryption().Decrypt(source);
                 simulation.ResetSimulation();
+                using (new CultureHandler("it-IT"))
                 using (StringReader sr = new StringReader(source))
                 {
                     value = sr.ReadLine();
@@ -934,6 +938,7 @@ namespace EvlaFen.Fori.BL
 
                 source = new Encryption().Decrypt(source);
                 simulation.ResetSimulation();
+                using (new CultureHandler("it-IT"))
                 using (StringReader sr = new StringReader(source))
                 {
                     value = sr.ReadLine();
@@ -1146,6 +1151,7 @@ namespace EvlaFen.Fori.BL
                 // The whole project is built in memory first, so the file is opened only once the
                 // text is complete and then encrypted.
                 StringBuilder sb = new StringBuilder();
+                using (new CultureHandler("it-IT"))
                 using (StringWriter sw = new StringWriter(sb))
                 {
                     sw.WriteLine(SerializerCode);
@@ -1187,8 +1193,8 @@ namespace EvlaFen.Fori.BL
                         sw.WriteLine(ch.Category);
                         sw.WriteLine(ch.CategoryIndex.ToString());
                         // Decimals are written with ToString and read with decimal.Parse, both
-                        // using the current culture. A file is therefore read back correctly only
-                        // under a culture with the same number format.
+                        // under the it-IT culture the program works in, so a file reads back the
+                        // same on any machine.
                         sw.WriteLine(ch.Rfc != null ? ch.Rfc.Value.ToString() : "-");
                         sw.WriteLine(ch.Iur != null ? ch.Iur.Value.ToString() : "-");
                         sw.WriteLine(ch.IsToxic ? "1" : "0");

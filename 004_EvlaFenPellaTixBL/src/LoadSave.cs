@@ -55,6 +55,7 @@ namespace EvlaFen.PellaTix.BL
                 // matching serializer.
                 simulation.ResetSimulation();
 
+                using (new CultureHandler("it-IT"))
                 using (var reader = new StringReader(data))
                 {
                     var readLine = reader.ReadLine();
@@ -183,6 +184,7 @@ namespace EvlaFen.PellaTix.BL
 
                 simulation.ResetSimulation();
 
+                using (new CultureHandler("it-IT"))
                 using (var reader = new StringReader(data))
                 {
                     var readLine = reader.ReadLine();
@@ -298,6 +300,7 @@ namespace EvlaFen.PellaTix.BL
 
                 simulation.ResetSimulation();
 
+                using (new CultureHandler("it-IT"))
                 using (var reader = new StringReader(data))
                 {
                     var readLine = reader.ReadLine();
@@ -529,6 +532,7 @@ namespace EvlaFen.PellaTix.BL
 
                 simulation.ResetSimulation();
 
+                using (new CultureHandler("it-IT"))
                 using (var reader = new StringReader(data))
                 {
                     var readLine = reader.ReadLine();
@@ -765,6 +769,7 @@ namespace EvlaFen.PellaTix.BL
 
                 simulation.ResetSimulation();
 
+                using (new CultureHandler("it-IT"))
                 using (var reader = new StringReader(data))
                 {
                     var readLine = reader.ReadLine();
@@ -990,6 +995,7 @@ namespace EvlaFen.PellaTix.BL
             {
                 var builder = new StringBuilder();
                 
+                using (new CultureHandler("it-IT"))
                 using (StringWriter writer = new StringWriter(builder))
                 {
                     writer.WriteLine(SerializerCode);
@@ -1023,8 +1029,8 @@ namespace EvlaFen.PellaTix.BL
                         writer.WriteLine(chem.Name);
                         writer.WriteLine(chem.Category);
                         writer.WriteLine(chem.CategoryIndex.ToString());
-                        // Decimals are written and parsed with the current culture. A file saved
-                        // under a culture with a different decimal separator may not parse.
+                        // Decimals are written and parsed under the it-IT culture, so a file
+                        // reads back the same whatever the machine's decimal separator.
                         writer.WriteLine(chem.Rfc.HasValue ? chem.Rfc.Value.ToString() : "-");
                         writer.WriteLine(chem.Iur.HasValue ? chem.Iur.Value.ToString() : "-");
                         writer.WriteLine(chem.IsToxic ? "1" : "0");

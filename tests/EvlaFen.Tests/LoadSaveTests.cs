@@ -50,11 +50,12 @@ namespace EvlaFen.Tests
     }
 
     /// <summary>
-    /// A project in the oldest format (code 001): environments, then one block a sample.
+    /// A project in the oldest format (code 001): environments, then one block a sample, with the
+    /// decimals of the program's it-IT culture.
     /// </summary>
     static string OldProject(string chemical, decimal value)
     {
-      string text = string.Join("\n", "001", "0", "1", "0", "1", "1", chemical, "1", "2", "1", "0", "1", "2025-05-05", "S3", value.ToString(), "", "", "", "", "2", "");
+      string text = string.Join("\n", "001", "0", "1", "0", "1", "1", chemical, "1", "2", "1", "0", "1", "2025-05-05", "S3", value.ToString(System.Globalization.CultureInfo.GetCultureInfo("it-IT")), "", "", "", "", "2", "");
       string file = TestData.TempFile(".rfr");
       File.WriteAllText(file, new Encryption().Encrypt(text));
       return file;
@@ -65,11 +66,15 @@ namespace EvlaFen.Tests
     {
       var saved = Fori();
       string file = TestData.TempFile(".rfr");
-      ForiLoadSave.SaveProject(file, saved);
+      // Saved on a machine with decimal points, opened on one with decimal commas.
+      using (new CultureHandler("en-US"))
+        ForiLoadSave.SaveProject(file, saved);
       Assert.DoesNotContain("Benzene", File.ReadAllText(file));
 
       var loaded = new Simulation();
-      ForiLoadSave.LoadProject(file, loaded, out string message);
+      string message;
+      using (new CultureHandler("it-IT"))
+        ForiLoadSave.LoadProject(file, loaded, out message);
       Assert.Null(message);
       AssertSameSimulation(saved, loaded);
       Assert.Equal(saved.EnvironmentOutdoorOffsite, loaded.EnvironmentOutdoorOffsite);
@@ -81,10 +86,13 @@ namespace EvlaFen.Tests
     {
       var saved = PellaTix();
       string file = TestData.TempFile(".rpt");
-      PellaTixLoadSave.SaveProject(file, saved);
+      using (new CultureHandler("en-US"))
+        PellaTixLoadSave.SaveProject(file, saved);
 
       var loaded = new Simulation();
-      PellaTixLoadSave.LoadProject(file, loaded, out string message);
+      string message;
+      using (new CultureHandler("it-IT"))
+        PellaTixLoadSave.LoadProject(file, loaded, out message);
       Assert.Null(message);
       AssertSameSimulation(saved, loaded);
       // Loading refreshes the thresholds of the samples.
