@@ -27,7 +27,7 @@ namespace EvlaFen.Common
             try {
                 var newUrl = Configuration.Current.AzureServiceUrl + Configuration.Current.AzureServiceUrlBroadcast;
                 var url = string.Format(newUrl, Version.Current.Code, Texts.Get("AA.Language"));
-                var resp = WebApiClient.Get(url, null, new TimeSpan(0, 0, 20));
+                var resp = WebApiClient.Get(url, null, _Timeout);
                 var serializer = new JavaScriptSerializer();
                 var respData = serializer.Deserialize<OutputData>(resp);
                 if (respData != null && respData.Code == "0") {

@@ -52,8 +52,12 @@ namespace EvlaFen.Common
             Thread.CurrentThread.CurrentUICulture = _NewUICulture;
         }
 
+        /// <summary>
+        /// Only an explicit Dispose restores the cultures: the finalizer runs on another thread.
+        /// </summary>
         protected virtual void Dispose(bool disposing)
         {
+            if (!disposing) return;
             Thread.CurrentThread.CurrentCulture = _OriginalCulture;
             Thread.CurrentThread.CurrentUICulture = _OriginalUICulture;
         }

@@ -8,7 +8,7 @@ namespace EvlaFen.Common
     {
         public static void SendEmail(string destinationEmail, string subject, string body, string credentialsUsername, string credentialsPassword)
         {
-            var smtp = new SmtpClient
+            using (var smtp = new SmtpClient
                            {
                                Host = ConfigurationManager.AppSettings["emailSmtpServerName"],
                                Port = int.Parse(ConfigurationManager.AppSettings["emailSmtpServerPort"]),
@@ -17,8 +17,7 @@ namespace EvlaFen.Common
                                UseDefaultCredentials = false,
                                Credentials = new NetworkCredential(credentialsUsername, credentialsPassword),
                                Timeout = 20000
-                           };
-            
+                           })
             using (MailMessage mail = new MailMessage(new MailAddress(ConfigurationManager.AppSettings["emailSenderAddress"], ConfigurationManager.AppSettings["emailSenderName"]), new MailAddress(destinationEmail, ""))
                                       {
                                           IsBodyHtml = true,

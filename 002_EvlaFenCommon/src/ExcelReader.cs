@@ -188,7 +188,7 @@ namespace EvlaFen.Common
                             if (rfc is string && rfc != null && ((string)rfc).IndexOf(" ") > 0) // Specifically for RFC, the txt value needs transformation
                             {
                                 rfc = ((string)rfc).Substring(0, ((string)rfc).IndexOf(" ")).Replace(",", ".");
-                                rfc = double.Parse((string)rfc, System.Globalization.NumberStyles.Float, System.Threading.Thread.CurrentThread.CurrentCulture);
+                                rfc = double.Parse((string)rfc, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
                             }
                             // Unlike Rfc, the IUR text is reduced by the regex to its last
                             // space-separated token.
@@ -198,7 +198,7 @@ namespace EvlaFen.Common
                                 var regexMatch = _RxMultivaluesSpaces.Match(regexValue);
 
                                 regexValue = regexMatch.Groups["val"].Value.Replace(",", ".");
-                                iur = double.Parse(regexValue, System.Globalization.NumberStyles.Float, System.Threading.Thread.CurrentThread.CurrentCulture);
+                                iur = double.Parse(regexValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
                             }
 
                             // This unboxes as double, so any value that is still not a boxed
@@ -338,7 +338,7 @@ namespace EvlaFen.Common
 
                 // Column E acts as the filter: rows whose E cell does not parse as a number, such
                 // as headers, are skipped entirely.
-                if (decimal.TryParse(valBaby.ToString().Replace(",", "."), out xx))
+                if (decimal.TryParse(valBaby.ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx))
                 {
                     // The type comes from the symbol in column B, not from the description.
                     extype = EnumString.GetExposureParametercTypesBySymbol(symbol as string);
@@ -353,7 +353,7 @@ namespace EvlaFen.Common
                     item.EnvironmentSubtype = EnvironmentSubTypes.Baby;
                     // When a cell fails to parse, TryParse leaves xx at 0. A non-numeric cell in F
                     // to O therefore becomes a value of 0 rather than skipping the row.
-                    decimal.TryParse(values[4].ToString().Replace(",", "."), out xx);
+                    decimal.TryParse(values[4].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
                     item.Value = xx;
                     exparams.Add(item);
 
@@ -365,7 +365,7 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.Residential;
                     item.EnvironmentSubtype = EnvironmentSubTypes.Teenager;
-                    decimal.TryParse(values[5].ToString().Replace(",", "."), out xx);
+                    decimal.TryParse(values[5].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
                     item.Value = xx;
                     exparams.Add(item);
 
@@ -377,7 +377,7 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.Residential;
                     item.EnvironmentSubtype = EnvironmentSubTypes.Adult;
-                    decimal.TryParse(values[6].ToString().Replace(",", "."), out xx);
+                    decimal.TryParse(values[6].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
                     item.Value = xx;
                     exparams.Add(item);
 
@@ -389,7 +389,7 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.Residential;
                     item.EnvironmentSubtype = EnvironmentSubTypes.Senior;
-                    decimal.TryParse(values[7].ToString().Replace(",", "."), out xx);
+                    decimal.TryParse(values[7].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
                     item.Value = xx;
                     exparams.Add(item);
 
@@ -401,7 +401,7 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.Recreational;
                     item.EnvironmentSubtype = EnvironmentSubTypes.Baby;
-                    decimal.TryParse(values[8].ToString().Replace(",", "."), out xx);
+                    decimal.TryParse(values[8].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
                     item.Value = xx;
                     exparams.Add(item);
 
@@ -413,7 +413,7 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.Recreational;
                     item.EnvironmentSubtype = EnvironmentSubTypes.Teenager;
-                    decimal.TryParse(values[9].ToString().Replace(",", "."), out xx);
+                    decimal.TryParse(values[9].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
                     item.Value = xx;
                     exparams.Add(item);
 
@@ -425,7 +425,7 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.Recreational;
                     item.EnvironmentSubtype = EnvironmentSubTypes.Adult;
-                    decimal.TryParse(values[10].ToString().Replace(",", "."), out xx);
+                    decimal.TryParse(values[10].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
                     item.Value = xx;
                     exparams.Add(item);
 
@@ -437,7 +437,7 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.Recreational;
                     item.EnvironmentSubtype = EnvironmentSubTypes.Senior;
-                    decimal.TryParse(values[11].ToString().Replace(",", "."), out xx);
+                    decimal.TryParse(values[11].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
                     item.Value = xx;
                     exparams.Add(item);
 
@@ -449,7 +449,7 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.IndustrialCommercial;
                     item.EnvironmentSubtype = EnvironmentSubTypes.MainlyIndoor;
-                    decimal.TryParse(values[12].ToString().Replace(",", "."), out xx);
+                    decimal.TryParse(values[12].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
                     item.Value = xx;
                     exparams.Add(item);
 
@@ -461,7 +461,7 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.IndustrialCommercial;
                     item.EnvironmentSubtype = EnvironmentSubTypes.IndoorOutdoor;
-                    decimal.TryParse(values[13].ToString().Replace(",", "."), out xx);
+                    decimal.TryParse(values[13].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
                     item.Value = xx;
                     exparams.Add(item);
 
@@ -473,7 +473,7 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.IndustrialCommercial;
                     item.EnvironmentSubtype = EnvironmentSubTypes.MainlyOutdoor;
-                    decimal.TryParse(values[14].ToString().Replace(",", "."), out xx);
+                    decimal.TryParse(values[14].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
                     item.Value = xx;
                     exparams.Add(item);
 

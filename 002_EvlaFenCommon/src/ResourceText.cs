@@ -14,13 +14,13 @@ namespace EvlaFen.Common
     private static Regex _RxEditSpaces = new Regex("  +", RegexOptions.Compiled);
     private static Regex _RxEditParenthesis = new Regex(@"\[[^\]]*\]", RegexOptions.Compiled);
     /// <summary>
-    /// Drops every bracketed segment, then deletes runs of two or more spaces outright rather than
-    /// collapsing them, then trims. Example: "Benzene [C6H6]" gives "Benzene".
+    /// Drops every bracketed segment, then collapses runs of two or more spaces into one, then
+    /// trims. Example: "Benzene [C6H6]" gives "Benzene", "Acido [x] acetico" "Acido acetico".
     /// </summary>
     private string Edit(string text)
     {
       text = _RxEditParenthesis.Replace(text, "");
-      text = _RxEditSpaces.Replace(text, "");
+      text = _RxEditSpaces.Replace(text, " ");
       return text.TrimStart().TrimEnd();
     }
 

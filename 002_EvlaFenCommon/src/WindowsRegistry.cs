@@ -74,7 +74,8 @@ namespace EvlaFen.Common
       if (_MachineFolder == null)
       {
         localMachine_Soft = localMachine_Software.OpenSubKey("WOW6432Node", false);
-        _MachineFolder = localMachine_Soft.OpenSubKey(RegistryFolderName, false);
+        _MachineFolder = localMachine_Soft?.OpenSubKey(RegistryFolderName, false);
+        localMachine_Soft?.Close();
 
 
         if (_MachineFolder == null)
@@ -83,6 +84,7 @@ namespace EvlaFen.Common
           throw new ApplicationException("Unexpected error in Rome Plus - WindowsRegistry class not created correctly.");
         }
       }
+      localMachine_Software.Close();
 
       //********** getting registryFolder in current user instance: user settings folder ***********
       RegistryKey currentUser = Registry.CurrentUser;
@@ -90,17 +92,18 @@ namespace EvlaFen.Common
       // _CurrentUserFolder.
       RegistryKey currentUser_Software = currentUser.OpenSubKey("SOFTWARE", true);
       if (currentUser_Software.GetSubKeyNames().Count(i => i == RegistryFolderName) == 0)
-        currentUser_Software.CreateSubKey(RegistryFolderName);
+        currentUser_Software.CreateSubKey(RegistryFolderName).Close();
 
       _CurrentUserFolder = currentUser_Software.OpenSubKey(RegistryFolderName, true);
+      currentUser_Software.Close();
 
       // Must follow the assignment above, because it writes into the user folder.
       PrepolulateUsersSettings();
     }
 
     /// <summary>
-    /// Copies each Excel input setting from the machine folder only where the user has none.
-    /// Existing user values are never overwritten.
+    /// Copies each Excel input setting from the machine folder only where the user has none and
+    /// the machine folder has one. Existing user values are never overwritten.
     /// </summary>
     private void PrepolulateUsersSettings()
     {
@@ -110,7 +113,8 @@ namespace EvlaFen.Common
         if (!IsValueExists(i))
         {
           string val = GetOriginalValue(i);
-          SetValue(i, val);
+          if (val != null)
+            SetValue(i, val);
         }
       }
     }

@@ -97,7 +97,6 @@ namespace EvlaFen.Fori
         public void NewSimulation()
         {
             _Simulation.ResetSimulation();
-            _Simulation.EnvironmentOutdoorOffsite = null;
             _ProjectName = null;
             _Results = new SimulationResultSectionDataItem[0];
             RefreshPages();
@@ -457,7 +456,7 @@ namespace EvlaFen.Fori
                 (string.IsNullOrWhiteSpace(filter.SamplePlace) || r.SamplePoint == filter.SamplePlace) &&
                 (string.IsNullOrWhiteSpace(filter.SampleDate) || r.SampleTime == filter.SampleDate)))
             {
-                Type type = typeof(SimulationResultSectionDataItem);
+                Type type = null;
                 DataGridViewRow row = gridResults.Rows[gridResults.Rows.Add(columns.Select(c => c.GetValue(item, ref type)).ToArray())];
                 if (exportResult.GetIsHighlight(item))
                     row.DefaultCellStyle.BackColor = Color.LightGreen;

@@ -1,6 +1,8 @@
 using EvlaFen.Common;
 using EvlaFen.Common.BL.BO;
+using Microsoft.Win32;
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -37,9 +39,39 @@ namespace EvlaFen.Tests
         Assert.Equal(WindowsRegistry.Current.GetOriginalValue(name), WindowsRegistry.Current.GetValue<string>(name));
       Assert.EndsWith("Alphas.xlsx", WindowsRegistry.Current.GetValue<string>(WindowsRegistry.RegKey_InputExcel_Alphas));
 
+      // A workbook the installer left out is left out for the user too, and the start goes on.
+      string alphas = WindowsRegistry.Current.GetOriginalValue("InputExcel_Alphas");
+      using (RegistryKey machine = TestRegistry.Folder(Registry.LocalMachine))
+        machine.DeleteValue("InputExcel_Alphas");
+      using (RegistryKey user = TestRegistry.Folder(Registry.CurrentUser))
+        user.DeleteValue("InputExcel_Alphas");
+      try
+      {
+        TestRegistry.Reopen();
+        Assert.False(WindowsRegistry.Current.IsValueExists("InputExcel_Alphas"));
+      }
+      finally
+      {
+        using (RegistryKey machine = TestRegistry.Folder(Registry.LocalMachine))
+          machine.SetValue("InputExcel_Alphas", alphas);
+        TestRegistry.Reopen();
+      }
+
       WindowsRegistry.Current.SetValue("ConfigSasToken", "sv=2020&sig=àè", true);
       Assert.NotEqual("sv=2020&sig=àè", WindowsRegistry.Current.GetValue<string>("ConfigSasToken"));
       Assert.Equal("sv=2020&sig=àè", WindowsRegistry.Current.GetValue("ConfigSasToken", true));
+    }
+
+    [Fact]
+    public void ChemicalsAndTextsMatchByName()
+    {
+      // Chemicals of the same name are equal and hash alike, whatever their other fields.
+      var chemicals = new HashSet<Chemical> { new Chemical { Name = "Benzene", CategoryIndex = 1, Rfc = 0.03m } };
+      Assert.Contains(new Chemical { Name = "Benzene", CategoryIndex = 2, Iur = 0.0000078m }, chemicals);
+      // A bracketed note between two words leaves one space between them.
+      var text = new ResourceText("Idrocarburi [C>12] alifatici", null);
+      Assert.Equal("Idrocarburi alifatici", text.getEditedText("it-IT"));
+      Assert.True(text.IsHasName("Idrocarburi alifatici"));
     }
 
     [Fact]

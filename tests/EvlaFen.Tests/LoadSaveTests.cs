@@ -72,6 +72,7 @@ namespace EvlaFen.Tests
       Assert.DoesNotContain("Benzene", File.ReadAllText(file));
 
       var loaded = new Simulation();
+      Assert.False(loaded.IsExcelLoaded);
       string message;
       using (new CultureHandler("it-IT"))
         ForiLoadSave.LoadProject(file, loaded, out message);
@@ -109,6 +110,8 @@ namespace EvlaFen.Tests
       Assert.Equal(0.0000003m, sample.SoilGasConcentration);
       Assert.Equal("S3", sample.SampleLocation);
       Assert.Equal(EnvironmentTypes.Recreational, fori.EnvironmentIndoor);
+      // The oldest format has no off-site environment: the one chosen before is cleared.
+      Assert.Null(fori.EnvironmentOutdoorOffsite);
 
       var pellaTix = PellaTix();
       PellaTixLoadSave.LoadProject(OldProject("Toluene", 12.5m), pellaTix, out message);

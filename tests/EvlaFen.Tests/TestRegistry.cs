@@ -20,7 +20,7 @@ namespace EvlaFen.Tests
     {
       if (_Ready)
         return;
-      string folder = (string)typeof(WindowsRegistry).GetField("RegistryFolderName", BindingFlags.NonPublic | BindingFlags.Static).GetRawConstantValue();
+      string folder = FolderName;
       Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\WOW6432Node\" + folder, false);
       Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\" + folder, false);
       using (RegistryKey machine = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\WOW6432Node\" + folder))
@@ -30,6 +30,27 @@ namespace EvlaFen.Tests
       }
       Registry.CurrentUser.CreateSubKey("SOFTWARE").Close();
       _Ready = true;
+    }
+
+    /// <summary>
+    /// The program's folder of the hive, writable: the installer's one on the machine.
+    /// </summary>
+    public static RegistryKey Folder(RegistryKey hive)
+    {
+      return hive.OpenSubKey((hive == Registry.LocalMachine ? @"SOFTWARE\WOW6432Node\" : @"SOFTWARE\") + FolderName, true);
+    }
+
+    static string FolderName
+    {
+      get { return (string)typeof(WindowsRegistry).GetField("RegistryFolderName", BindingFlags.NonPublic | BindingFlags.Static).GetRawConstantValue(); }
+    }
+
+    /// <summary>
+    /// The shared instance is built again, from the folders as they are now.
+    /// </summary>
+    public static void Reopen()
+    {
+      typeof(WindowsRegistry).GetField("_Current", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
   }
 }

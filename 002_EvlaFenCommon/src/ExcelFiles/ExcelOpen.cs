@@ -121,9 +121,8 @@ namespace EvlaFen.Common.ExcelFiles
             if (r == null)
                 return new object[numColumns];
 
-            // Only cells that exist are listed, so the result can hold fewer than numColumns
-            // items.
-            return r.Cells.Take(numColumns).Select(c => this.GetValue(c)).ToArray();
+            // Each column keeps its index, and a missing cell yields null.
+            return Enumerable.Range(0, numColumns).Select(i => r.GetCell(i)).Select(c => c == null ? null : this.GetValue(c)).ToArray();
         }
 
         private object GetValue(ICell cell)
@@ -213,11 +212,10 @@ namespace EvlaFen.Common.ExcelFiles
             var cell = r.GetCell(column - 1) as ICell;
             if (cell == null)
             {
-                // Each new cell gets its own style, so setting IsLocked in LockColumns changes
-                // only that cell.
-                this.GetColumnStyle(column - 1);
+                // New cells share their column's style, so a column's cells cost the workbook
+                // one style, whose number the format limits to about 4000.
                 cell = r.CreateCell(column - 1);
-                cell.CellStyle = this.hssfwb.CreateCellStyle();
+                cell.CellStyle = this.GetColumnStyle(column - 1);
             }
 
             // Int and decimal are stored as double. Any other type is stored as its ToString text,
@@ -257,7 +255,9 @@ namespace EvlaFen.Common.ExcelFiles
                     {
                         break;
                     }
-                    c.CellStyle.IsLocked = this._LockedColumns.Contains(j);
+                    // Styles can be shared by cells of other columns, so the cell takes a style
+                    // with the lock it needs instead of changing the one it has.
+                    CellUtil.SetCellStyleProperty(c, this.hssfwb, CellUtil.LOCKED, this._LockedColumns.Contains(j));
                 }
             }
             this.sheet.ProtectSheet("");

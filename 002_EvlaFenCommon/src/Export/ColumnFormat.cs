@@ -57,8 +57,8 @@ namespace EvlaFen.Common.Export
         if (objectValue != null)
           try
           {
-            // Only the first step uses the supplied type. The callers pass the base item type, so
-            // first-level properties of derived items are not found.
+            // Only the first step uses the supplied type, which a null from the caller has made
+            // the item's own type.
             Type useType = i == 0 ? type : objectValue.GetType();
             objectValue = useType.GetProperty(proppertiesArray[i]).GetValue(objectValue);
           }

@@ -45,8 +45,8 @@ namespace EvlaFen.Common.Export
       CurrentOffsite = loopOffsite;
       _Excel.SetWorksheet(GetNewSheetName(), true);
 
-      // Passed by ref, it is already non-null, so every first-step lookup uses this base type.
-      Type type = typeof(SimulationResultSectionDataItem);
+      // Passed by ref and left null, it is set to the first item's own type by GetValue.
+      Type type = null;
       //********** columns setting ***********
       ColumnFormat[] columnFormats = resultsFormat.GetFormat(environment, loopResultType).Columns;
       int row = 1;

@@ -98,7 +98,7 @@ namespace EvlaFen.Common.Export
             // Leaves a 30 point gap between the subtitle and the table.
             actualY += 30;
 
-            Type resultType = typeof(SimulationResultSectionDataItem);
+            Type resultType = null;
             for (int i = 0; i < items.Length; i++)
             {
                 SimulationResultSectionDataItem item = items[i];

@@ -58,9 +58,8 @@ namespace EvlaFen.Common.BL.BO
 
     public override int GetHashCode()
     {
-      // Rfc and Iur are truncated toward zero, and null counts as 0. Name must not be null.
-      // Example: CategoryIndex 2, Name "Benzene" and Rfc 0.03 give 20000 + 700 + 0 + 0 = 20700.
-      return CategoryIndex * 10000 + Name.Length * 100 + (int)Rfc.GetValueOrDefault() + (int)Iur.GetValueOrDefault();
+      // Only Name is hashed, as Equals compares only Name. Name must not be null.
+      return Name.GetHashCode();
     }
     public Boolean Equals(Chemical chemical)
     {

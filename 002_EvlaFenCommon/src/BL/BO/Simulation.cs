@@ -110,18 +110,18 @@ namespace EvlaFen.Common.BL.BO
 
         /// <summary>
         /// ResetSimulation runs first and may copy the master data, but the five arrays below are
-        /// then emptied. After this call they are always empty, whatever the masters hold.
-        /// Translations are kept.
+        /// then emptied. After this call they are always empty, whatever the masters hold, and
+        /// IsExcelLoaded is false. Translations are kept.
         /// </summary>
         public void ResetAllData()
         {
-            IsExcelLoaded = false;
             ResetSimulation();
             Chemicals = new Chemical[0];
             ExposureParameters = new ExposureParameter[0];
             AlphaValues = new Alpha[0];
             ThresholdValues = new ThresholdValue[0];
             SiteCharacteristicsData = new SiteCharacteristics[0];
+            IsExcelLoaded = false;
         }
 
         public void ResetSimulation()
@@ -133,6 +133,7 @@ namespace EvlaFen.Common.BL.BO
             Location = null;
             EnvironmentIndoor = null;
             EnvironmentOutdoor = null;
+            EnvironmentOutdoorOffsite = null;
 
             DefaultUnit = MasterDefaultUnit;
             CurrentUnit = MasterDefaultUnit;
