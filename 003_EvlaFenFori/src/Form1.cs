@@ -235,6 +235,7 @@ namespace EvlaFen.Fori
             //show form about
             FormAbout frmAbout = new FormAbout(FormAbout.AppTypes.Fori);
             frmAbout.ShowDialog();
+            frmAbout.Dispose();
         }
 
         /// <summary>
@@ -504,7 +505,8 @@ namespace EvlaFen.Fori
 
         private void configurazioniToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            new FormConfiguration().ShowDialog();
+            using (FormConfiguration frmConfiguration = new FormConfiguration())
+                frmConfiguration.ShowDialog();
         }
 
         /// <summary>
