@@ -78,7 +78,6 @@ namespace EvlaFen.Fori.BL
         {
             var res = new List<ChemicalConfiguration>();
 
-            var rt = new Common.ResourceText("", null);
             IExcelReader excel = ExcelReaderManager.GetReader(fileName);
             string sheet = Texts.Get("Fori.Excel.Export.Sheet.Chemicals");
             // A file saved under the other language has a sheet named in that language, so the

@@ -500,7 +500,7 @@ namespace EvlaFen.Fori.BL
                         simulation.EnvironmentOutdoorOffsite = (EnvironmentTypes)intValue;
 
                     // The default unit and the current unit are each stored as three descriptions:
-                    // length, mass and time. They are read back as metric units.
+                    // length, mass and time. They are read back as flux units.
                     var defLength = sr.ReadLine();
                     var defMass = sr.ReadLine();
                     var defTime = sr.ReadLine();
@@ -508,7 +508,7 @@ namespace EvlaFen.Fori.BL
                         defLength,
                         defMass,
                         defTime,
-                        MeasurementTypes.Metric);
+                        MeasurementTypes.Flux);
 
                     var curLength = sr.ReadLine();
                     var curMass = sr.ReadLine();
@@ -517,7 +517,7 @@ namespace EvlaFen.Fori.BL
                         curLength,
                         curMass,
                         curTime,
-                        MeasurementTypes.Metric);
+                        MeasurementTypes.Flux);
 
                     simulation.IsDirtyExposureExcel = sr.ReadLine() == "1";
 
@@ -744,7 +744,7 @@ namespace EvlaFen.Fori.BL
                         defLength,
                         defMass,
                         defTime,
-                        MeasurementTypes.Metric);
+                        MeasurementTypes.Flux);
 
                     var curLength = sr.ReadLine();
                     var curMass = sr.ReadLine();
@@ -753,7 +753,7 @@ namespace EvlaFen.Fori.BL
                         curLength,
                         curMass,
                         curTime,
-                        MeasurementTypes.Metric);
+                        MeasurementTypes.Flux);
 
                     simulation.IsDirtyExposureExcel = sr.ReadLine() == "1";
 
@@ -986,7 +986,7 @@ namespace EvlaFen.Fori.BL
                         defLength,
                         defMass,
                         defTime,
-                        MeasurementTypes.Metric);
+                        MeasurementTypes.Flux);
 
                     var curLength = sr.ReadLine();
                     var curMass = sr.ReadLine();
@@ -995,7 +995,7 @@ namespace EvlaFen.Fori.BL
                         curLength,
                         curMass,
                         curTime,
-                        MeasurementTypes.Metric);
+                        MeasurementTypes.Flux);
 
                     simulation.IsDirtyExposureExcel = sr.ReadLine() == "1";
                     // This line exists only in version 005, so older readers must not expect it.

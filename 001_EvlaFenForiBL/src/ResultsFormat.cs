@@ -30,10 +30,10 @@ namespace EvlaFen.Fori.BL
         /// </summary>
         public Format GetFormat(EnvironmentTypes environment, ResultsTypes resultType)
         {
-            // Only OutdoorIndustrial selects the industrial layout. Every other environment,
+            // Only IndustrialCommercial selects the industrial layout. Every other environment,
             // including any value added later, falls back to the residential layout. resultType is
             // not used in this choice.
-            if (environment == EnvironmentTypes.OutdoorIndustrial)
+            if (environment == EnvironmentTypes.IndustrialCommercial)
                 return GetIndustrialRisk();
             else
                 return GetResidentialRisk();

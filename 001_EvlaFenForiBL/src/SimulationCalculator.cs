@@ -88,25 +88,25 @@ namespace EvlaFen.Fori.BL
                 {
                     switch (_SelectedResult)
                     {
-                        case ResultsTypes.Fori:
+                        case ResultsTypes.Risk:
                             switch (environmentType)
                             {
-                                case EnvironmentTypes.Home:
+                                case EnvironmentTypes.Residential:
                                 case EnvironmentTypes.Recreational:
                                     CalculateResidentialRecreationalRisk(resultSectionType);
                                     break;
-                                case EnvironmentTypes.Industrial:
+                                case EnvironmentTypes.IndustrialCommercial:
                                     CalculateIndustrialRisk(resultSectionType);
                                     break;
                                 default:
                                     // This returns null instead of a results object. Callers must
-                                    // check for null when the environment is neither home,
+                                    // check for null when the environment is neither residential,
                                     // recreational nor industrial.
                                     return null; // Unknown environment type
                             }
                             break;
                         default:
-                            // Only the Fori result type is calculated; any other type returns
+                            // Only the risk result type is calculated; any other type returns
                             // null.
                             return null; // Unknown result type
                     }
@@ -137,23 +137,23 @@ namespace EvlaFen.Fori.BL
         private decimal CalculateAdf()
         {
             // Get adf calculation input parameters.
-            double area = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.AreaUsedForPopulationExposureCalculation).Value;
+            double L_1_wind = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.SourceSizeOnWindNormalDirection).Value;
             // First throws InvalidOperationException when no offsite outdoor row of this type
             // exists. An outdoor row whose IsOffsite is null counts as onsite.
-            double L_1_wind = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.MixingAreaHeight).Value;
-            double dair = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.DistanceBetweenSourceAndPopulationUsedForDirectAdfCalculation).Value;
+            double dair = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.MixingAreaHeight).Value;
+            double x = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.OffsiteReceptorDistance).Value;
             string athmosfericStabilityClass = _Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.AthmosfericStabilityClass).ValueText;
             string dispersionEnvironmentDescription = _Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.DispersionEnvironment).ValueText;
             // DispersionEnvironment.Get resolves the free-text description stored in ValueText.
             // Its Type decides whether the urban table or the rural one is used.
             DispersionEnvironment dispersionEnvironment = DispersionEnvironment.Get(dispersionEnvironmentDescription);            
             // Get adf.
-            decimal adf = GetAdf(dair, area, L_1_wind, athmosfericStabilityClass, dispersionEnvironment);
+            decimal adf = GetAdf(x, L_1_wind, dair, athmosfericStabilityClass, dispersionEnvironment);
             // Return calculated or 1.
             if (adf >= AcceptableHi) return decimal.One;
             // The computed factor is kept only when it shrinks as the first argument grows by one.
             // Otherwise 1 is returned, which leaves the air concentration unchanged.
-            if (adf > GetAdf(dair + 1.0, area, L_1_wind, athmosfericStabilityClass, dispersionEnvironment)) return adf;
+            if (adf > GetAdf(x + 1.0, L_1_wind, dair, athmosfericStabilityClass, dispersionEnvironment)) return adf;
             return decimal.One;
         }
 
@@ -386,9 +386,9 @@ namespace EvlaFen.Fori.BL
                     if (chemical.IsToxic)
                     {
                         // (HIT) Total coefficient of toxic risk                                                //            EPC * ED * EF
-                        resultsSectionItem.IndustrialRisk.HiSedentary = aria * GetEfg(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Sedentary) * GetEf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Sedentary) * GetEd(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Sedentary) / (GetAtnc(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Sedentary) * 365 * 24) / GetRfc(chemical).Value; //  RfD
-                        resultsSectionItem.IndustrialRisk.HiAverage = aria * GetEfg(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Average) * GetEf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Average) * GetEd(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Average) / (GetAtnc(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Average) * 365 * 24) / GetRfc(chemical).Value;
-                        resultsSectionItem.IndustrialRisk.HiIntense = aria * GetEfg(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Intense) * GetEf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Intense) * GetEd(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Intense) / (GetAtnc(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Intense) * 365 * 24) / GetRfc(chemical).Value;
+                        resultsSectionItem.IndustrialRisk.HiSedentary = aria * GetEfg(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) * GetEf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) * GetEd(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) / (GetAtnc(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) * 365 * 24) / GetRfc(chemical).Value; //  RfD
+                        resultsSectionItem.IndustrialRisk.HiAverage = aria * GetEfg(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) * GetEf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) * GetEd(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) / (GetAtnc(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) * 365 * 24) / GetRfc(chemical).Value;
+                        resultsSectionItem.IndustrialRisk.HiIntense = aria * GetEfg(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) * GetEf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) * GetEd(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) / (GetAtnc(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) * 365 * 24) / GetRfc(chemical).Value;
                         // "Critical" is the opposite of the acceptability test: a rounded value
                         // strictly greater than 1.
                         resultsSectionItem.IndustrialRisk.IsHiSedentaryCritical = resultsSectionItem.IndustrialRisk.HiSedentary.Value.RoundValue() > AcceptableHi;
@@ -398,11 +398,11 @@ namespace EvlaFen.Fori.BL
                         // levels is critical.
                         resultsSectionItem.IndustrialRisk.IsHiAcceptable = !resultsSectionItem.IndustrialRisk.IsHiSedentaryCritical.Value && !resultsSectionItem.IndustrialRisk.IsHiAverageCritical.Value && !resultsSectionItem.IndustrialRisk.IsHiIntenseCritical.Value;
                         // Keys hold the full subtype text and values hold the short text. Both
-                        // lists keep the order Sedentary, Average, Intense.
+                        // lists keep the order mainly indoor, indoor-outdoor, mainly outdoor.
                         Dictionary<string, string> hiCriticalsPairs = new Dictionary<string, string>();
-                        if (resultsSectionItem.IndustrialRisk.IsHiSedentaryCritical.Value) hiCriticalsPairs.Add(EnumString.GetEnumText(EnvironmentSubTypes.Sedentary), EnumString.GetEnumText(EnvironmentSubTypes.Sedentary, true));
-                        if (resultsSectionItem.IndustrialRisk.IsHiAverageCritical.Value) hiCriticalsPairs.Add(EnumString.GetEnumText(EnvironmentSubTypes.Average), EnumString.GetEnumText(EnvironmentSubTypes.Average, true));
-                        if (resultsSectionItem.IndustrialRisk.IsHiIntenseCritical.Value) hiCriticalsPairs.Add(EnumString.GetEnumText(EnvironmentSubTypes.Intense), EnumString.GetEnumText(EnvironmentSubTypes.Intense, true));
+                        if (resultsSectionItem.IndustrialRisk.IsHiSedentaryCritical.Value) hiCriticalsPairs.Add(EnumString.GetEnumText(EnvironmentSubTypes.MainlyIndoor), EnumString.GetEnumText(EnvironmentSubTypes.MainlyIndoor, true));
+                        if (resultsSectionItem.IndustrialRisk.IsHiAverageCritical.Value) hiCriticalsPairs.Add(EnumString.GetEnumText(EnvironmentSubTypes.IndoorOutdoor), EnumString.GetEnumText(EnvironmentSubTypes.IndoorOutdoor, true));
+                        if (resultsSectionItem.IndustrialRisk.IsHiIntenseCritical.Value) hiCriticalsPairs.Add(EnumString.GetEnumText(EnvironmentSubTypes.MainlyOutdoor), EnumString.GetEnumText(EnvironmentSubTypes.MainlyOutdoor, true));
                         // When nothing is critical, both joined strings are empty rather than
                         // null.
                         resultsSectionItem.IndustrialRisk.HiCriticals = string.Join(", ", hiCriticalsPairs.Keys.ToArray());
@@ -415,15 +415,15 @@ namespace EvlaFen.Fori.BL
                             // Unlike the residential case, each activity level is divided by its
                             // own Atc and kept as a separate risk instead of being summed.
                             // iur.Value throws when a cancerogenic chemical has no IUR.
-                            resultsSectionItem.IndustrialRisk.RSedentary = aria * GetEfg(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Sedentary) * GetEf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Sedentary) * GetEd(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Sedentary) * GetAdaf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Sedentary) / (GetAtc(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Sedentary) * 365 * 24) * iur.Value * 1000;
-                            resultsSectionItem.IndustrialRisk.RAverage = aria * GetEfg(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Average) * GetEf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Average) * GetEd(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Average) * GetAdaf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Average) / (GetAtc(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Average) * 365 * 24) * iur.Value * 1000;
-                            resultsSectionItem.IndustrialRisk.RIntense = aria * GetEfg(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Intense) * GetEf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Intense) * GetEd(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Intense) * GetAdaf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Intense) / (GetAtc(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Intense) * 365 * 24) * iur.Value * 1000;
+                            resultsSectionItem.IndustrialRisk.RSedentary = aria * GetEfg(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) * GetEf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) * GetEd(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) * GetAdaf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) / (GetAtc(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) * 365 * 24) * iur.Value * 1000;
+                            resultsSectionItem.IndustrialRisk.RAverage = aria * GetEfg(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) * GetEf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) * GetEd(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) * GetAdaf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) / (GetAtc(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) * 365 * 24) * iur.Value * 1000;
+                            resultsSectionItem.IndustrialRisk.RIntense = aria * GetEfg(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) * GetEf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) * GetEd(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) * GetAdaf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) / (GetAtc(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) * 365 * 24) * iur.Value * 1000;
                         }
                         else
                         {
-                            resultsSectionItem.IndustrialRisk.RSedentary = aria * GetEfg(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Sedentary) * GetEf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Sedentary) * GetEd(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Sedentary) / (GetAtc(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Sedentary) * 365 * 24) * iur.Value * 1000;
-                            resultsSectionItem.IndustrialRisk.RAverage = aria * GetEfg(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Average) * GetEf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Average) * GetEd(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Average) / (GetAtc(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Average) * 365 * 24) * iur.Value * 1000;
-                            resultsSectionItem.IndustrialRisk.RIntense = aria * GetEfg(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Intense) * GetEf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Intense) * GetEd(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Intense) / (GetAtc(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.Intense) * 365 * 24) * iur.Value * 1000;
+                            resultsSectionItem.IndustrialRisk.RSedentary = aria * GetEfg(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) * GetEf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) * GetEd(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) / (GetAtc(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) * 365 * 24) * iur.Value * 1000;
+                            resultsSectionItem.IndustrialRisk.RAverage = aria * GetEfg(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) * GetEf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) * GetEd(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) / (GetAtc(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) * 365 * 24) * iur.Value * 1000;
+                            resultsSectionItem.IndustrialRisk.RIntense = aria * GetEfg(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) * GetEf(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) * GetEd(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) / (GetAtc(chemicalToCalculate, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) * 365 * 24) * iur.Value * 1000;
                         }
                         // A level is critical when its rounded risk exceeds 1e-6.
                         resultsSectionItem.IndustrialRisk.IsRSedentaryCritical = resultsSectionItem.IndustrialRisk.RSedentary.Value.RoundValue() > AcceptableCancerogeneRisk;
@@ -431,9 +431,9 @@ namespace EvlaFen.Fori.BL
                         resultsSectionItem.IndustrialRisk.IsRIntenseCritical = resultsSectionItem.IndustrialRisk.RIntense.Value.RoundValue() > AcceptableCancerogeneRisk;
                         resultsSectionItem.IndustrialRisk.IsRAcceptable = !resultsSectionItem.IndustrialRisk.IsRSedentaryCritical.Value && !resultsSectionItem.IndustrialRisk.IsRAverageCritical.Value && !resultsSectionItem.IndustrialRisk.IsRIntenseCritical.Value;
                         Dictionary<string, string> rCriticalsPairs = new Dictionary<string, string>();
-                        if (resultsSectionItem.IndustrialRisk.IsRSedentaryCritical.Value) rCriticalsPairs.Add(EnumString.GetEnumText(EnvironmentSubTypes.Sedentary), EnumString.GetEnumText(EnvironmentSubTypes.Sedentary, true));
-                        if (resultsSectionItem.IndustrialRisk.IsRAverageCritical.Value) rCriticalsPairs.Add(EnumString.GetEnumText(EnvironmentSubTypes.Average), EnumString.GetEnumText(EnvironmentSubTypes.Average, true));
-                        if (resultsSectionItem.IndustrialRisk.IsRIntenseCritical.Value) rCriticalsPairs.Add(EnumString.GetEnumText(EnvironmentSubTypes.Intense), EnumString.GetEnumText(EnvironmentSubTypes.Intense, true));
+                        if (resultsSectionItem.IndustrialRisk.IsRSedentaryCritical.Value) rCriticalsPairs.Add(EnumString.GetEnumText(EnvironmentSubTypes.MainlyIndoor), EnumString.GetEnumText(EnvironmentSubTypes.MainlyIndoor, true));
+                        if (resultsSectionItem.IndustrialRisk.IsRAverageCritical.Value) rCriticalsPairs.Add(EnumString.GetEnumText(EnvironmentSubTypes.IndoorOutdoor), EnumString.GetEnumText(EnvironmentSubTypes.IndoorOutdoor, true));
+                        if (resultsSectionItem.IndustrialRisk.IsRIntenseCritical.Value) rCriticalsPairs.Add(EnumString.GetEnumText(EnvironmentSubTypes.MainlyOutdoor), EnumString.GetEnumText(EnvironmentSubTypes.MainlyOutdoor, true));
                         resultsSectionItem.IndustrialRisk.RCriticals = string.Join(", ", rCriticalsPairs.Keys.ToArray());
                         resultsSectionItem.IndustrialRisk.RCriticalsShort = string.Join(", ", rCriticalsPairs.Values.ToArray());
                     }
@@ -461,16 +461,16 @@ namespace EvlaFen.Fori.BL
 
         private decimal GetEfg(ChemicalConfiguration chemical, EnvironmentTypes environmentType, EnvironmentSubTypes environmentSubType)
         {
-            // EPCi is used indoors and EPCo outdoors. For any other location this returns 0, which
-            // makes every dependent index and risk 0.
+            // The indoor daily frequency is used indoors and the outdoor one outdoors. For any
+            // other location this returns 0, which makes every dependent index and risk 0.
             switch (_SelectedLocation)
             {
                 case LocationTypes.Indoor:
                     // First throws when the exposure parameter for this environment and subgroup
                     // is missing. The whole chemical then fails.
-                    return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.EPCi && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
+                    return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.FrequenzaGiornalieraEsposizioneIndoor && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
                 case LocationTypes.Outdoor:
-                    return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.EPCo && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
+                    return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.FrequenzaGiornalieraEsposizioneOutdoor && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
             }
             return 0M;
         }
@@ -496,42 +496,42 @@ namespace EvlaFen.Fori.BL
         {
             // The indoor room values also match on environment, so each environment type needs its
             // own area, volume and air-change rows.
-            return _Simulation.GetSiteCharacteristics().First(c => (!c.IsOffsite.HasValue || c.IsOffsite == false) && c.SiteCharacteristicType == SiteCharacteristicTypes.Area && c.Location == location && c.Environment == environmentType).Value;
+            return _Simulation.GetSiteCharacteristics().First(c => (!c.IsOffsite.HasValue || c.IsOffsite == false) && c.SiteCharacteristicType == SiteCharacteristicTypes.IndoorFluxArea && c.Location == location && c.Environment == environmentType).Value;
         }
         private decimal GetMoistureVolume(LocationTypes location, EnvironmentTypes environmentType)
         {
-            return _Simulation.GetSiteCharacteristics().First(c => (!c.IsOffsite.HasValue || c.IsOffsite == false) && c.SiteCharacteristicType == SiteCharacteristicTypes.Volume && c.Location == location && c.Environment == environmentType).Value;
+            return _Simulation.GetSiteCharacteristics().First(c => (!c.IsOffsite.HasValue || c.IsOffsite == false) && c.SiteCharacteristicType == SiteCharacteristicTypes.MoistureVolume && c.Location == location && c.Environment == environmentType).Value;
         }
         private decimal GetAirChange(LocationTypes location, EnvironmentTypes environmentType)
         {
-            return _Simulation.GetSiteCharacteristics().First(c => (!c.IsOffsite.HasValue || c.IsOffsite == false) && c.SiteCharacteristicType == SiteCharacteristicTypes.AirChangeRate && c.Location == location && c.Environment == environmentType).Value;
+            return _Simulation.GetSiteCharacteristics().First(c => (!c.IsOffsite.HasValue || c.IsOffsite == false) && c.SiteCharacteristicType == SiteCharacteristicTypes.AirChange && c.Location == location && c.Environment == environmentType).Value;
         }
 
         private decimal GetEf(ChemicalConfiguration chemical, EnvironmentTypes environmentType, EnvironmentSubTypes environmentSubType)
         {
             // All exposure parameters are looked up per chemical, environment and subgroup. A
             // missing row throws InvalidOperationException from First.
-            return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.Ef && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
+            return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.FrequenzaEsposizione && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
         }
 
         private decimal GetEd(ChemicalConfiguration chemical, EnvironmentTypes environmentType, EnvironmentSubTypes environmentSubType)
         {
-            return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.Ed && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
+            return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.DurataEsposizione && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
         }
 
         private decimal GetAdaf(ChemicalConfiguration chemical, EnvironmentTypes environmentType, EnvironmentSubTypes environmentSubType)
         {
-            return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.Adaf && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
+            return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.AdafSostanzeCancerogeneMutagene && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
         }
 
         private decimal GetAtc(ChemicalConfiguration chemical, EnvironmentTypes environmentType, EnvironmentSubTypes environmentSubType)
         {
-            return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.Atc && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
+            return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.TempoMediazioneCancerogene && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
         }
 
         private decimal GetAtnc(ChemicalConfiguration chemical, EnvironmentTypes environmentType, EnvironmentSubTypes environmentSubType)
         {
-            return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.Atnc && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
+            return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.TempoMediazioneNonCancerogene && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
         }
 
         private decimal? GetIur(Chemical chemical)

@@ -13,7 +13,7 @@ namespace EvlaFen.Fori.BL
         {
             Unit unit = new Unit();
             unit.IsDefault = true;
-            unit.MeasurementType = MeasurementTypes.SI;
+            unit.MeasurementType = MeasurementTypes.Flux;
             // First throws InvalidOperationException if no mass unit is flagged default, so each
             // unit list must hold at least one default.
             unit.MassUnitType = MassUnit.MassUnits.First(u => u.IsDefault);
