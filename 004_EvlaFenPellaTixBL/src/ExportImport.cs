@@ -32,15 +32,15 @@ namespace EvlaFen.PellaTix.BL
 			excelReader.SetValue(2, 2, Texts.NO);
 			excelReader.SetName("$B$1:$B$2", "YesNo");
 
-			excelReader.SetValue(1, 3, DepthTypes.shallow.GetEnumText());
-			excelReader.SetValue(2, 3, DepthTypes.deep.GetEnumText());
-			excelReader.SetValue(3, 3, DepthTypes.infinite.GetEnumText());
-			excelReader.SetValue(4, 3, DepthTypes.All.GetEnumText());
+			excelReader.SetValue(1, 3, DepthTypes.LessThan2_5.GetEnumText());
+			excelReader.SetValue(2, 3, DepthTypes.Between2_5And4.GetEnumText());
+			excelReader.SetValue(3, 3, DepthTypes.Between4And9.GetEnumText());
+			excelReader.SetValue(4, 3, DepthTypes.MoreThan9.GetEnumText());
 			excelReader.SetName("$C$1:$C$4", "depths");
 
-			excelReader.SetValue(1, 4, SoilLithologyTypes.clay.GetEnumText());
-			excelReader.SetValue(2, 4, SoilLithologyTypes.sand.GetEnumText());
-			excelReader.SetValue(3, 4, SoilLithologyTypes.All.GetEnumText());
+			excelReader.SetValue(1, 4, SoilLithologyTypes.Coarse.GetEnumText());
+			excelReader.SetValue(2, 4, SoilLithologyTypes.VeryCoarse.GetEnumText());
+			excelReader.SetValue(3, 4, SoilLithologyTypes.Fine.GetEnumText());
 			excelReader.SetName("$D$1:$D$3", "soiltypes");
 
 			// The list sheet is hidden after filling so users see only the chemicals sheet, while

@@ -37,7 +37,7 @@ namespace EvlaFen.PellaTix.BL
             // enum value will reach one of these default branches without any error.
             switch (environment)
             {
-                case EnvironmentTypes.Industrial:
+                case EnvironmentTypes.IndustrialCommercial:
                     {
                         switch (resultType)
                         {

@@ -63,14 +63,14 @@ namespace EvlaFen.PellaTix.BL
 
 			// Recomputes the same environment choice as ResetCalculatorContext, from the same
 			// simulation fields, for use in the switch and the error message.
-			var environmentSubType = _SelectedLocation == LocationTypes.Indoor ? _Simulation.EnvironmentIndoor.Value : _IsOffsite ? _Simulation.EnvironmentOutdoorOffsite.Value : _Simulation.EnvironmentOutdoor.Value;
+			var environmentType = _SelectedLocation == LocationTypes.Indoor ? _Simulation.EnvironmentIndoor.Value : _IsOffsite ? _Simulation.EnvironmentOutdoorOffsite.Value : _Simulation.EnvironmentOutdoor.Value;
 
 			// Each section is computed in turn and adds its own items to Results. A chemical can
 			// therefore show up in several sections, once per matching filter.
 			var resultsSectionsTypes = new[]
 			{
-				ResultsSectionTypes.Groundwater, ResultsSectionTypes.Clayllenous, ResultsSectionTypes.SiltySilly,
-				ResultsSectionTypes.Biodegradation, ResultsSectionTypes.BiodegradationUnderSlab
+				ResultsSectionTypes.Subslab, ResultsSectionTypes.DepthRelated, ResultsSectionTypes.LithologyRelated,
+				ResultsSectionTypes.BiodegradationSoil, ResultsSectionTypes.BiodegradationSubslab
 			};
 
 			foreach (var resultsSectionType in resultsSectionsTypes)
@@ -80,13 +80,13 @@ namespace EvlaFen.PellaTix.BL
 					switch (this._SelectedResult)
 					{
 						case ResultsTypes.Risk:
-							switch (environmentSubType)
+							switch (environmentType)
 							{
 								case EnvironmentTypes.Residential:
 								case EnvironmentTypes.Recreational:
 									CalculateResidentialRecreationalRisk(resultsSectionType);
 									break;
-								case EnvironmentTypes.Industrial:
+								case EnvironmentTypes.IndustrialCommercial:
 									CalculateIndustrialRisk(resultsSectionType);
 									break;
 								// An environment type that is neither residential, recreational
@@ -96,14 +96,14 @@ namespace EvlaFen.PellaTix.BL
 									return null;
 							}
 							break;
-						case ResultsTypes.AcceptableConcentration:
-							switch (environmentSubType)
+						case ResultsTypes.AcceptableC:
+							switch (environmentType)
 							{
 								case EnvironmentTypes.Residential:
 								case EnvironmentTypes.Recreational:
 									CalculateResidentialRecreationalAcceptableC(resultsSectionType);
 									break;
-								case EnvironmentTypes.Industrial:
+								case EnvironmentTypes.IndustrialCommercial:
 									CalculateIndustrialAcceptableC(resultsSectionType);
 									break;
 								default:
@@ -122,7 +122,7 @@ namespace EvlaFen.PellaTix.BL
 					// Wraps any failure with location, environment and section, so the
 					// per-chemical message thrown inside keeps its context.
 					throw new LogException(
-						   string.Format("Location: {0}. Environment: {1}. Results section: {2}.", this._SelectedLocation, environmentSubType,
+						   string.Format("Location: {0}. Environment: {1}. Results section: {2}.", this._SelectedLocation, environmentType,
 							   resultsSectionType), ex);
 				}
 			}
@@ -139,24 +139,24 @@ namespace EvlaFen.PellaTix.BL
 			// returned.
 			chemicals = chemicals.ToArray().ToList();
 
-			// Remove sub-slab chemicals if selected results is Clayllenous or Silty-sillous.
+			// Remove sub-slab chemicals if selected results is depth or lithology related.
 			switch (resultsSectionType)
 			{
-				case ResultsSectionTypes.Clayllenous:
-				case ResultsSectionTypes.SiltySilly:
-					// Clayey and silty sections keep only non-sub-slab chemicals, while the
-					// groundwater section keeps only sub-slab ones.
+				case ResultsSectionTypes.DepthRelated:
+				case ResultsSectionTypes.LithologyRelated:
+					// Depth and lithology sections keep only non-sub-slab chemicals, while the
+					// subslab section keeps only sub-slab ones.
 					chemicals = chemicals.Where(c => !c.IsSubslab).ToList();
 					break;
-				case ResultsSectionTypes.Groundwater:
+				case ResultsSectionTypes.Subslab:
 					chemicals = chemicals.Where(c => c.IsSubslab).ToList();
 					break;
-				case ResultsSectionTypes.Biodegradation:
+				case ResultsSectionTypes.BiodegradationSoil:
 					// The two biodegradation sections need the biodegradation flag and then split
 					// on the sub-slab flag the same way.
 					chemicals = chemicals.Where(c => c.IsBiodegradazione && !c.IsSubslab).ToList();
 					break;
-				case ResultsSectionTypes.BiodegradationUnderSlab:
+				case ResultsSectionTypes.BiodegradationSubslab:
 					chemicals = chemicals.Where(c => c.IsBiodegradazione && c.IsSubslab).ToList();
 					break;
 			}
@@ -172,23 +172,23 @@ namespace EvlaFen.PellaTix.BL
 		{
 			// All five inputs come from the off-site outdoor site characteristics. First throws if
 			// any of them is missing. An item whose IsOffsite flag is null counts as on-site.
-			var L_1_wind = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.LEvaluation).Value;
-			var dair = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.DistanceIndoors).Value;
-			var L = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.BuildingWidth).Value;
+			var L_1_wind = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.SourceSizeOnWindNormalDirection).Value;
+			var dair = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.MixingAreaHeight).Value;
+			var x = (double)_Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.OffsiteReceptorDistance).Value;
 			var athmosfericStabilityClass = _Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.AthmosfericStabilityClass).ValueText;
-			var distanceIndoors = _Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.DispersionEnvironment).ValueText;
+			var dispersionEnvironmentDescription = _Simulation.GetSiteCharacteristics().First(c => c.Location == LocationTypes.Outdoor && c.IsOffsite == true && c.SiteCharacteristicType == SiteCharacteristicTypes.DispersionEnvironment).ValueText;
 
 			// The dispersion environment (rural or otherwise) is looked up from its stored text
 			// and selects which set of sigma coefficients GetAdf uses.
-			var ds = DispersionEnvironment.Get(distanceIndoors);
-			var adf = GetAdf(L, L_1_wind, dair, athmosfericStabilityClass, ds);
+			var dispersionEnvironment = DispersionEnvironment.Get(dispersionEnvironmentDescription);
+			var adf = GetAdf(x, L_1_wind, dair, athmosfericStabilityClass, dispersionEnvironment);
 			if (adf >= 1)
 			{
 				// Returns the dilution factor applied to cmix off-site. It is capped at 1 so it
 				// can only lower the concentration. Any result of 1 or more is returned as 1.
 				return 1;
 			}
-			else if (adf > GetAdf(L+1, L_1_wind, dair, athmosfericStabilityClass, ds))
+			else if (adf > GetAdf(x+1, L_1_wind, dair, athmosfericStabilityClass, dispersionEnvironment))
 			{
 				return adf;
 			}
@@ -268,10 +268,10 @@ namespace EvlaFen.PellaTix.BL
 			// Gaussian plume term: (L_1_wind · dair · 2 · exp(-dair² / (2·σz²))) / (2π · σy · σz).
 			// For example, with L_1_wind = 1, dair = 2 and σy = σz = 10, the result is 4 ·
 			// exp(-0.02) / (2π · 100) ≈ 0.0062.
-			var ADEWPP = (decimal)((L_1_wind * dair) * 2 * (Math.Exp((-(dair * dair)) / (2 * sigma_z * sigma_z))) /
+			var adf = (decimal)((L_1_wind * dair) * 2 * (Math.Exp((-(dair * dair)) / (2 * sigma_z * sigma_z))) /
 				((2 * Math.PI) * sigma_y * sigma_z));
 
-			return ADEWPP;
+			return adf;
 		}
 
 		#endregion
@@ -313,9 +313,9 @@ namespace EvlaFen.PellaTix.BL
 
 					#endregion
 
-					// The carcinogenic averaging time always comes from the Residential subtype,
+					// The carcinogenic averaging time always comes from the Adult subtype,
 					// and all four age groups below share it.
-					var atc = GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Residential);
+					var atc = GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Adult);
 
 					// The exposure concentration is the soil-gas concentration scaled by the
 					// attenuation factor of this section.
@@ -359,16 +359,16 @@ namespace EvlaFen.PellaTix.BL
 								(cmix *
 
 								// Step 7
-								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1) *
-								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1) *
+								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby) *
+								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby) *
 
 								// Step 9
-								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1)
+								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby)
 
 								/
 
 								// Step 10
-								(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1) *
+								(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby) *
 								365 *
 								24)
 
@@ -383,16 +383,16 @@ namespace EvlaFen.PellaTix.BL
 								(cmix *
 
 								// Step 14
-								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2) *
-								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2) *
+								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager) *
+								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager) *
 
 								// Step 15
-								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2)
+								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager)
 
 								/
 
 								// Step 16
-								(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2) *
+								(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager) *
 								365 *
 								24)
 
@@ -407,16 +407,16 @@ namespace EvlaFen.PellaTix.BL
 								(cmix *
 
 								// Step 19
-								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential) *
-								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential) *
+								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult) *
+								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult) *
 
 								// Step 20
-								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential)
+								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult)
 
 								/
 
 								// Step 20
-								(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential) *
+								(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult) *
 								365 *
 								24)
 
@@ -427,14 +427,14 @@ namespace EvlaFen.PellaTix.BL
 							);
 
 						result.ResidentialRecreationalRisk.HiSenior =
-						(cmix * GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.ResidentialOver2) *
+						(cmix * GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Senior) *
 										GetEf(chemicalConfig, this._EnvironmentType,
-											EnvironmentSubTypes.ResidentialOver2) *
+											EnvironmentSubTypes.Senior) *
 										GetEd(chemicalConfig, this._EnvironmentType,
-											EnvironmentSubTypes.ResidentialOver2))
+											EnvironmentSubTypes.Senior))
 						/
-						(decimal)(GetAtnc(chemicalConfig, this._EnvironmentType,
-							EnvironmentSubTypes.ResidentialOver2) * 365 *
+						(GetAtnc(chemicalConfig, this._EnvironmentType,
+							EnvironmentSubTypes.Senior) * 365 *
 							24)
 						/ rfc.Value;
 
@@ -467,22 +467,22 @@ namespace EvlaFen.PellaTix.BL
 							// factor before the groups are summed.
 							result.ResidentialRecreationalRisk.R =
 								(cmix * ((
-									(GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1) *
-									GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1) *
-									GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1) *
-									GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1)) +
-									(GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2) *
-									GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2) *
-									GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2) *
-									GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2)) +
-									(GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential) *
-									GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential) *
-									GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential) *
-									GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential)) +
-									(GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.ResidentialOver2) *
-									GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.ResidentialOver2) *
-									GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.ResidentialOver2) *
-									GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.ResidentialOver2))
+									(GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby) *
+									GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby) *
+									GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby) *
+									GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby)) +
+									(GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager) *
+									GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager) *
+									GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager) *
+									GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager)) +
+									(GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult) *
+									GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult) *
+									GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult) *
+									GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult)) +
+									(GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Senior) *
+									GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Senior) *
+									GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Senior) *
+									GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Senior))
 
 									)
 
@@ -501,27 +501,27 @@ namespace EvlaFen.PellaTix.BL
 
 									((
 									(
-										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1) *
-										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1) *
-										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1)
+										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby) *
+										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby) *
+										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby)
 									) +
 									(
-										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2) *
-										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2) *
-										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2)
+										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager) *
+										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager) *
+										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager)
 
 									) +
 
 									(
-										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential) *
-										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential) *
-										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential)
+										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult) *
+										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult) *
+										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult)
 									) +
 
 									(
-										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.ResidentialOver2) *
-										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.ResidentialOver2) *
-										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.ResidentialOver2)
+										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Senior) *
+										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Senior) *
+										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Senior)
 
 									)
 									)
@@ -615,15 +615,15 @@ namespace EvlaFen.PellaTix.BL
 						result.IndustrialRisk.HiSedentary =
 							(cmix *
 								// Step 7
-								GetEfg(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Sedentary) *
-								GetEf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Sedentary) *
+								GetEfg(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
+								GetEf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
 								// Step 9
-								GetEd(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Sedentary)
+								GetEd(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor)
 							/
 
 							(
 								// Step 10
-								GetAtnc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Sedentary) *
+								GetAtnc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
 								365 *
 								24
 							)
@@ -635,15 +635,15 @@ namespace EvlaFen.PellaTix.BL
 						result.IndustrialRisk.HiAverage =
 							(cmix *
 								// Step 14
-								GetEfg(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Average) *
-								GetEf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Average) *
+								GetEfg(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
+								GetEf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
 								// Step 15
-								GetEd(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Average)
+								GetEd(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor)
 							/
 
 							(
 								// Step 16
-								GetAtnc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Average) *
+								GetAtnc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
 								365 *
 								24
 							)
@@ -655,15 +655,15 @@ namespace EvlaFen.PellaTix.BL
 						result.IndustrialRisk.HiIntense =
 							(cmix *
 								// Step 19
-								GetEfg(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Intense) *
-								GetEf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Intense) *
+								GetEfg(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
+								GetEf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
 								// Step 20
-								GetEd(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Intense)
+								GetEd(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor)
 							/
 
 							(
 								// Step 10
-								GetAtnc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Intense) *
+								GetAtnc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
 								365 *
 								24
 							)
@@ -693,11 +693,11 @@ namespace EvlaFen.PellaTix.BL
 						// nothing is critical, both joined strings are empty.
 						var hicriticals = new Dictionary<string, string>();
 						if (result.IndustrialRisk.IsHiSedentaryCritical.Value)
-							hicriticals.Add(EnumString.GetEnumText(EnvironmentSubTypes.Sedentary), EnumString.GetEnumText(EnvironmentSubTypes.Sedentary, true));
+							hicriticals.Add(EnumString.GetEnumText(EnvironmentSubTypes.MainlyIndoor), EnumString.GetEnumText(EnvironmentSubTypes.MainlyIndoor, true));
 						if (result.IndustrialRisk.IsHiAverageCritical.Value)
-							hicriticals.Add(EnumString.GetEnumText(EnvironmentSubTypes.Average), EnumString.GetEnumText(EnvironmentSubTypes.Average, true));
+							hicriticals.Add(EnumString.GetEnumText(EnvironmentSubTypes.IndoorOutdoor), EnumString.GetEnumText(EnvironmentSubTypes.IndoorOutdoor, true));
 						if (result.IndustrialRisk.IsHiIntenseCritical.Value)
-							hicriticals.Add(EnumString.GetEnumText(EnvironmentSubTypes.Intense), EnumString.GetEnumText(EnvironmentSubTypes.Intense, true));
+							hicriticals.Add(EnumString.GetEnumText(EnvironmentSubTypes.MainlyOutdoor), EnumString.GetEnumText(EnvironmentSubTypes.MainlyOutdoor, true));
 						result.IndustrialRisk.HiCriticals = string.Join(", ", hicriticals.Keys.ToArray());
 						result.IndustrialRisk.HiCriticalsShort = string.Join(", ", hicriticals.Values.ToArray());
 					}
@@ -714,15 +714,15 @@ namespace EvlaFen.PellaTix.BL
 							// Mutagenic chemicals are also weighted by that profile's ADAF.
 							result.IndustrialRisk.RSedentary =
 								(cmix *
-								GetEfg(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Sedentary) *
-								GetEf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Sedentary) *
-								GetEd(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Sedentary) *
-								GetAdaf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Sedentary)
+								GetEfg(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
+								GetEf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
+								GetEd(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
+								GetAdaf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor)
 
 								/
 
 								(
-									GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Sedentary) *
+									GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
 									365 *
 									24
 								)
@@ -733,15 +733,15 @@ namespace EvlaFen.PellaTix.BL
 
 							result.IndustrialRisk.RAverage =
 								(cmix *
-								GetEfg(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Average) *
-								GetEf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Average) *
-								GetEd(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Average) *
-								GetAdaf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Average)
+								GetEfg(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
+								GetEf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
+								GetEd(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
+								GetAdaf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor)
 
 								/
 
 								(
-									GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Average) *
+									GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
 									365 *
 									24
 								)
@@ -752,15 +752,15 @@ namespace EvlaFen.PellaTix.BL
 
 							result.IndustrialRisk.RIntense =
 								(cmix *
-								GetEfg(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Intense) *
-								GetEf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Intense) *
-								GetEd(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Intense) *
-								GetAdaf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Intense)
+								GetEfg(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
+								GetEf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
+								GetEd(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
+								GetAdaf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor)
 
 								/
 
 								(
-									GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Intense) *
+									GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
 									365 *
 									24
 								)
@@ -773,14 +773,14 @@ namespace EvlaFen.PellaTix.BL
 						{
 							result.IndustrialRisk.RSedentary =
 								(cmix *
-								GetEfg(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Sedentary) *
-								GetEf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Sedentary) *
-								GetEd(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Sedentary)
+								GetEfg(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
+								GetEf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
+								GetEd(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor)
 
 								/
 
 								(
-									GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Sedentary) *
+									GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
 									365 *
 									24
 								)
@@ -791,14 +791,14 @@ namespace EvlaFen.PellaTix.BL
 
 							result.IndustrialRisk.RAverage =
 								(cmix *
-								GetEfg(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Average) *
-								GetEf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Average) *
-								GetEd(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Average)
+								GetEfg(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
+								GetEf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
+								GetEd(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor)
 
 								/
 
 								(
-									GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Average) *
+									GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
 									365 *
 									24
 								)
@@ -809,14 +809,14 @@ namespace EvlaFen.PellaTix.BL
 
 							result.IndustrialRisk.RIntense =
 								(cmix *
-								GetEfg(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Intense) *
-								GetEf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Intense) *
-								GetEd(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Intense)
+								GetEfg(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
+								GetEf(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
+								GetEd(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor)
 
 								/
 
 								(
-									GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Intense) *
+									GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
 									365 *
 									24
 								)
@@ -846,11 +846,11 @@ namespace EvlaFen.PellaTix.BL
 						// profiles above the carcinogenic limit.
 						var rcriticals = new Dictionary<string, string>();
 						if (result.IndustrialRisk.IsRSedentaryCritical.Value)
-							rcriticals.Add(EnumString.GetEnumText(EnvironmentSubTypes.Sedentary), EnumString.GetEnumText(EnvironmentSubTypes.Sedentary, true));
+							rcriticals.Add(EnumString.GetEnumText(EnvironmentSubTypes.MainlyIndoor), EnumString.GetEnumText(EnvironmentSubTypes.MainlyIndoor, true));
 						if (result.IndustrialRisk.IsRAverageCritical.Value)
-							rcriticals.Add(EnumString.GetEnumText(EnvironmentSubTypes.Average), EnumString.GetEnumText(EnvironmentSubTypes.Average, true));
+							rcriticals.Add(EnumString.GetEnumText(EnvironmentSubTypes.IndoorOutdoor), EnumString.GetEnumText(EnvironmentSubTypes.IndoorOutdoor, true));
 						if (result.IndustrialRisk.IsRIntenseCritical.Value)
-							rcriticals.Add(EnumString.GetEnumText(EnvironmentSubTypes.Intense), EnumString.GetEnumText(EnvironmentSubTypes.Intense, true));
+							rcriticals.Add(EnumString.GetEnumText(EnvironmentSubTypes.MainlyOutdoor), EnumString.GetEnumText(EnvironmentSubTypes.MainlyOutdoor, true));
 						result.IndustrialRisk.RCriticals = string.Join(", ", rcriticals.Keys.ToArray());
 						result.IndustrialRisk.RCriticalsShort = string.Join(", ", rcriticals.Values.ToArray());
 					}
@@ -907,7 +907,7 @@ namespace EvlaFen.PellaTix.BL
 
 					#endregion
 
-					var atc = GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Residential);
+					var atc = GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Adult);
 
 					var cmix = csgForLimits * alfa;
 
@@ -930,30 +930,30 @@ namespace EvlaFen.PellaTix.BL
 
 					// These are hazard indices computed at the measured concentration. They are
 					// turned into concentration limits in step 31.
-					decimal? resultChp0to1 = null, resultChp1to2 = null, resultChp02to6 = null, resultChp26 = null;
+					decimal? resultChpBaby = null, resultChpTeenager = null, resultChpAdult = null, resultChpSenior = null;
 					decimal? resultChp = null;
 
 					#region  Step 9
 
 					if (chemical.IsToxic)
 					{
-						resultChp0to1 =
+						resultChpBaby =
 							(
 								(cmix *
 
 								// Step 7
-								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1) *
-								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1) *
+								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby) *
+								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby) *
 
 								// Step 9
-								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1)
+								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby)
 
 								/
 
 								(
 
 								// Step 10
-								(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1) *
+								(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby) *
 								365 *
 								24)
 
@@ -964,21 +964,21 @@ namespace EvlaFen.PellaTix.BL
 							)
 						);
 
-						resultChp1to2 =
+						resultChpTeenager =
 							(
 								(cmix *
 
 								// Step 14
-								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2) *
-								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2) *
+								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager) *
+								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager) *
 
 								// Step 15
-								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2)
+								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager)
 
 								/
 
 								// Step 16
-								(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2) *
+								(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager) *
 								365 *
 								24)
 
@@ -988,21 +988,21 @@ namespace EvlaFen.PellaTix.BL
 								rfc.Value
 							);
 
-						resultChp02to6 =
+						resultChpAdult =
 							(
 								(cmix *
 
 								// Step 19
-								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential) *
-								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential) *
+								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult) *
+								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult) *
 
 								// Step 20
-								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential)
+								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult)
 
 								/
 
 								// Step 20
-								(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential) *
+								(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult) *
 								365 *
 								24)
 
@@ -1012,21 +1012,21 @@ namespace EvlaFen.PellaTix.BL
 								rfc.Value
 							);
 
-						resultChp26 =
+						resultChpSenior =
 							(
 								(cmix *
 
 								// Step 19
-								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.ResidentialOver2) *
-								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.ResidentialOver2) *
+								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Senior) *
+								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Senior) *
 
 								// Step 20
-								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.ResidentialOver2)
+								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Senior)
 
 								/
 
 								// Step 20
-								(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.ResidentialOver2) *
+								(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Senior) *
 								365 *
 								24)
 
@@ -1039,10 +1039,10 @@ namespace EvlaFen.PellaTix.BL
 						// Only the worst age group sets the toxic limit.
 						resultChp = new[]
 						{
-							resultChp0to1.Value,
-							resultChp1to2.Value,
-							resultChp02to6.Value,
-							resultChp26.Value
+							resultChpBaby.Value,
+							resultChpTeenager.Value,
+							resultChpAdult.Value,
+							resultChpSenior.Value
 						}.Max();
 					}
 
@@ -1062,31 +1062,31 @@ namespace EvlaFen.PellaTix.BL
 								((
 									(
 										// Step 2
-										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1) *
-										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1) *
-										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1) *
-										GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1)
+										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby) *
+										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby) *
+										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby) *
+										GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby)
 									) +
 									(
 										// Step 5
-										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2) *
-										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2) *
-										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2) *
-										GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2)
+										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager) *
+										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager) *
+										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager) *
+										GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager)
 									) +
 									(
 										// Step 8
-										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential) *
-										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential) *
-										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential) *
-										GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential)
+										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult) *
+										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult) *
+										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult) *
+										GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult)
 									) +
 									(
 										// Step 11
-										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.ResidentialOver2) *
-										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.ResidentialOver2) *
-										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.ResidentialOver2) *
-										GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.ResidentialOver2)
+										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Senior) *
+										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Senior) *
+										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Senior) *
+										GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Senior)
 									)
 
 								)
@@ -1107,27 +1107,27 @@ namespace EvlaFen.PellaTix.BL
 									((
 									(
 										// Step 2
-										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1) *
-										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1) *
-										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential0to1)
+										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby) *
+										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby) *
+										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Baby)
 									) +
 									(
 										// Step 5
-										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2) *
-										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2) *
-										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential1to2)
+										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager) *
+										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager) *
+										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Teenager)
 									) +
 									(
 										// Step 8
-										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential) *
-										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential) *
-										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Residential)
+										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult) *
+										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult) *
+										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Adult)
 									) +
 									(
 										// Step 11
-										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.ResidentialOver2) *
-										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.ResidentialOver2) *
-										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.ResidentialOver2)
+										GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Senior) *
+										GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Senior) *
+										GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Senior)
 									)
 
 								)
@@ -1148,7 +1148,7 @@ namespace EvlaFen.PellaTix.BL
 					// Risk scales linearly with csg, so csg / HI is the concentration at which the
 					// index would be exactly 1. For example, csg 50 and HI 2 give 25. A csg of 0
 					// was taken as 1 above, so the limit is found for it too.
-					var resultCHp = resultChp.HasValue ? csgForLimits * 1 / resultChp.Value : (decimal?)null;
+					var resultCHp = resultChp.HasValue ? csgForLimits * AcceptableHi / resultChp.Value : (decimal?)null;
 
 					#endregion
 
@@ -1156,7 +1156,7 @@ namespace EvlaFen.PellaTix.BL
 
 					// The same scaling to the 1e-6 risk limit: csg 50 with a risk of 4e-6 gives
 					// 12.5.
-					var resultCCRASL = resultCR.HasValue ? csgForLimits * 0.000001m / resultCR.Value : (decimal?)null;
+					var resultCCRASL = resultCR.HasValue ? csgForLimits * AcceptableCancerogeneRisk / resultCR.Value : (decimal?)null;
 
 					#endregion
 
@@ -1223,7 +1223,7 @@ namespace EvlaFen.PellaTix.BL
 
 					#endregion
 
-					var atc = GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.Sedentary);
+					var atc = GetAtc(chemicalConfig, _EnvironmentType, EnvironmentSubTypes.MainlyIndoor);
 
 					var cmix = csgForLimits * alfa;
 
@@ -1258,16 +1258,16 @@ namespace EvlaFen.PellaTix.BL
 							(cmix *
 
 							// Step 7
-							GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Sedentary) *
-							GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Sedentary) *
+							GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
+							GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
 
 							// Step 9
-							GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Sedentary)
+							GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyIndoor)
 
 							/
 
 							// Step 10
-							(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Sedentary) *
+							(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
 							365 *
 							24)
 							)
@@ -1281,16 +1281,16 @@ namespace EvlaFen.PellaTix.BL
 							(cmix *
 
 							// Step 12
-							GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Average) *
-							GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Average) *
+							GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
+							GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
 
 							// Step 13
-							GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Average)
+							GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.IndoorOutdoor)
 
 							/
 
 							// Step 14
-							(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Average) *
+							(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
 							365 *
 							24)
 							)
@@ -1304,16 +1304,16 @@ namespace EvlaFen.PellaTix.BL
 							(cmix *
 
 							// Step 15
-							GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Intense) *
-							GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Intense) *
+							GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
+							GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
 
 							// Step 16
-							GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Intense)
+							GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyOutdoor)
 
 							/
 
 							// Step 9 Denominator
-							(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Intense) *
+							(GetAtnc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
 							365 *
 							24)
 							)
@@ -1336,15 +1336,15 @@ namespace EvlaFen.PellaTix.BL
 								cmix *
 
 								// Step 16
-								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Sedentary) *
-								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Sedentary) *
-								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Sedentary) *
-								GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Sedentary)
+								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
+								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
+								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
+								GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyIndoor)
 
 								/
 
 								// Step 17
-								(GetAtc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Sedentary) *
+								(GetAtc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
 								365 *
 								24)
 
@@ -1359,14 +1359,14 @@ namespace EvlaFen.PellaTix.BL
 								cmix *
 
 								// Note: Step 16
-								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Average) *
-								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Average) *
-								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Average) *
-								GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Average)
+								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
+								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
+								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
+								GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.IndoorOutdoor)
 
 								/
 								// Note: Step 17
-								(GetAtc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Average) *
+								(GetAtc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
 								365 *
 								24)
 
@@ -1381,15 +1381,15 @@ namespace EvlaFen.PellaTix.BL
 								cmix *
 
 								// Step 15
-								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Intense) *
-								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Intense) *
-								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Intense) *
-								GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Intense)
+								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
+								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
+								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
+								GetAdaf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyOutdoor)
 
 								/
 
 								// Step 17
-								(GetAtc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Intense) *
+								(GetAtc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
 								365 *
 								24)
 
@@ -1404,14 +1404,14 @@ namespace EvlaFen.PellaTix.BL
 								cmix *
 
 								// Note: Step 16
-								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Sedentary) *
-								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Sedentary) *
-								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Sedentary)
+								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
+								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
+								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyIndoor)
 
 								/
 
 								// Step 17
-								(GetAtc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Sedentary) *
+								(GetAtc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyIndoor) *
 								365 *
 								24)
 
@@ -1426,14 +1426,14 @@ namespace EvlaFen.PellaTix.BL
 								cmix *
 
 								// Note: Step 16
-								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Average) *
-								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Average) *
-								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Average)
+								GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
+								GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
+								GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.IndoorOutdoor)
 
 								/
 
 								// Step 17
-								(GetAtc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Average) *
+								(GetAtc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.IndoorOutdoor) *
 								365 *
 								24)
 
@@ -1448,14 +1448,14 @@ namespace EvlaFen.PellaTix.BL
 							cmix *
 
 							// Note: Step 16
-							GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Intense) *
-							GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Intense) *
-							GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Intense)
+							GetEfg(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
+							GetEf(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
+							GetEd(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyOutdoor)
 
 							/
 
 							// Step 17
-							(GetAtc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.Intense) *
+							(GetAtc(chemicalConfig, this._EnvironmentType, EnvironmentSubTypes.MainlyOutdoor) *
 							365 *
 							24)
 
@@ -1471,13 +1471,13 @@ namespace EvlaFen.PellaTix.BL
 
 					// Each profile gets its own toxic and carcinogenic limit, derived by the same
 					// linear scaling as in the residential case.
-					var result_C_Ind_h_1 = result_C_h_1.HasValue ? csgForLimits * 1 / result_C_h_1.Value : (decimal?)null;
-					var result_C_Ind_h_2 = result_C_h_2.HasValue ? csgForLimits * 1 / result_C_h_2.Value : (decimal?)null;
-					var result_C_Ind_h_3 = result_C_h_3.HasValue ? csgForLimits * 1 / result_C_h_3.Value : (decimal?)null;
+					var result_C_Ind_h_1 = result_C_h_1.HasValue ? csgForLimits * AcceptableHi / result_C_h_1.Value : (decimal?)null;
+					var result_C_Ind_h_2 = result_C_h_2.HasValue ? csgForLimits * AcceptableHi / result_C_h_2.Value : (decimal?)null;
+					var result_C_Ind_h_3 = result_C_h_3.HasValue ? csgForLimits * AcceptableHi / result_C_h_3.Value : (decimal?)null;
 
-					var result_C_Ind_r_1 = result_C_r_1.HasValue ? csgForLimits * 0.000001m / result_C_r_1.Value : (decimal?)null;
-					var result_C_Ind_r_2 = result_C_r_2.HasValue ? csgForLimits * 0.000001m / result_C_r_2.Value : (decimal?)null;
-					var result_C_Ind_r_3 = result_C_r_3.HasValue ? csgForLimits * 0.000001m / result_C_r_3.Value : (decimal?)null;
+					var result_C_Ind_r_1 = result_C_r_1.HasValue ? csgForLimits * AcceptableCancerogeneRisk / result_C_r_1.Value : (decimal?)null;
+					var result_C_Ind_r_2 = result_C_r_2.HasValue ? csgForLimits * AcceptableCancerogeneRisk / result_C_r_2.Value : (decimal?)null;
+					var result_C_Ind_r_3 = result_C_r_3.HasValue ? csgForLimits * AcceptableCancerogeneRisk / result_C_r_3.Value : (decimal?)null;
 
 					#endregion
 
@@ -1529,11 +1529,11 @@ namespace EvlaFen.PellaTix.BL
 					// comma. The strings are empty when none is exceeded.
 					var cCriticals = new Dictionary<string, string>();
 					if (result.IndustrialAcceptableC.IsCSedentaryExceeded)
-						cCriticals.Add(EnumString.GetEnumText(EnvironmentSubTypes.Sedentary), EnumString.GetEnumText(EnvironmentSubTypes.Sedentary, true));
+						cCriticals.Add(EnumString.GetEnumText(EnvironmentSubTypes.MainlyIndoor), EnumString.GetEnumText(EnvironmentSubTypes.MainlyIndoor, true));
 					if (result.IndustrialAcceptableC.IsCAverageExceeded)
-						cCriticals.Add(EnumString.GetEnumText(EnvironmentSubTypes.Average), EnumString.GetEnumText(EnvironmentSubTypes.Average, true));
+						cCriticals.Add(EnumString.GetEnumText(EnvironmentSubTypes.IndoorOutdoor), EnumString.GetEnumText(EnvironmentSubTypes.IndoorOutdoor, true));
 					if (result.IndustrialAcceptableC.IsCIntenseExceeded)
-						cCriticals.Add(EnumString.GetEnumText(EnvironmentSubTypes.Intense), EnumString.GetEnumText(EnvironmentSubTypes.Intense, true));
+						cCriticals.Add(EnumString.GetEnumText(EnvironmentSubTypes.MainlyOutdoor), EnumString.GetEnumText(EnvironmentSubTypes.MainlyOutdoor, true));
 					result.IndustrialAcceptableC.CCriticals = string.Join(", ", cCriticals.Keys.ToArray());
 					result.IndustrialAcceptableC.CCriticalsShort = string.Join(", ", cCriticals.Values.ToArray());
 
@@ -1559,20 +1559,20 @@ namespace EvlaFen.PellaTix.BL
 		{
 			switch (sectionType)
 			{
-				case ResultsSectionTypes.BiodegradationUnderSlab:
+				case ResultsSectionTypes.BiodegradationSubslab:
 					// Biodegradation attenuation factors come from the full alpha list and are
 					// matched on sub-slab flag and depth. First throws when no entry matches.
 					return _Simulation.GetAlphaAll().First(a => a.IsBiodegradation && a.IsSubslab && a.DepthType.HasValue && a.DepthType.Value == chemicalConfig.Depth).Value;
-				case ResultsSectionTypes.Biodegradation:
+				case ResultsSectionTypes.BiodegradationSoil:
 					return _Simulation.GetAlphaAll().First(a => a.IsBiodegradation && !a.IsSubslab && a.DepthType.HasValue && a.DepthType.Value == chemicalConfig.Depth).Value;
 
-				case ResultsSectionTypes.Groundwater:
-					// The groundwater and silty sections match on soil lithology and differ only
-					// in the sub-slab flag. The clayey section matches on depth instead.
+				case ResultsSectionTypes.Subslab:
+					// The subslab and lithology sections match on soil lithology and differ only
+					// in the sub-slab flag. The depth section matches on depth instead.
 					return _Simulation.GetAlpha().First(a => !a.IsBiodegradation && a.SoilLithologyType.HasValue && a.SoilLithologyType.Value == chemicalConfig.SoilLithology && a.IsSubslab).Value;
-				case ResultsSectionTypes.Clayllenous:
+				case ResultsSectionTypes.DepthRelated:
 					return _Simulation.GetAlpha().First(a => !a.IsBiodegradation && a.DepthType.HasValue && a.DepthType.Value == chemicalConfig.Depth).Value;
-				case ResultsSectionTypes.SiltySilly:
+				case ResultsSectionTypes.LithologyRelated:
 					return _Simulation.GetAlpha().First(a => !a.IsBiodegradation && a.SoilLithologyType.HasValue && a.SoilLithologyType.Value == chemicalConfig.SoilLithology && !a.IsSubslab).Value;
 
 				default:
@@ -1589,9 +1589,9 @@ namespace EvlaFen.PellaTix.BL
 			switch (this._SelectedLocation)
 			{
 				case LocationTypes.Indoor:
-					return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.Efg && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
+					return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.FrequenzaGiornalieraEsposizioneIndoor && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
 				case LocationTypes.Outdoor:
-					return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.Efg_outdoor && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
+					return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.FrequenzaGiornalieraEsposizioneOutdoor && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
 			}
 
 			// A location other than indoor or outdoor yields 0, which zeroes the numerators that
@@ -1603,27 +1603,27 @@ namespace EvlaFen.PellaTix.BL
 		{
 			// Exposure parameters are matched on type, environment and subtype. First throws if
 			// the simulation holds no such entry for the chemical.
-			return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.Ef && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
+			return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.FrequenzaEsposizione && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
 		}
 
 		private decimal GetEd(ChemicalConfiguration chemical, EnvironmentTypes environmentType, EnvironmentSubTypes environmentSubType)
 		{
-			return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.Ed && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
+			return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.DurataEsposizione && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
 		}
 
 		private decimal GetAdaf(ChemicalConfiguration chemical, EnvironmentTypes environmentType, EnvironmentSubTypes environmentSubType)
 		{
-			return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.AdafFactor && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
+			return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.AdafSostanzeCancerogeneMutagene && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
 		}
 
 		private decimal GetAtc(ChemicalConfiguration chemical, EnvironmentTypes environmentType, EnvironmentSubTypes environmentSubType)
 		{
-			return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.AverageTimeCarcinogenicity && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
+			return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.TempoMediazioneCancerogene && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
 		}
 
 		private decimal GetAtnc(ChemicalConfiguration chemical, EnvironmentTypes environmentType, EnvironmentSubTypes environmentSubType)
 		{
-			return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.AverageTimeNonCarcinogenicity && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
+			return _Simulation.GetExposureParameters(chemical.Chemical).First(p => p.ExposureParameterType == ExposureParameterTypes.TempoMediazioneNonCancerogene && p.Environment == environmentType && p.EnvironmentSubtype == environmentSubType).Value;
 		}
 
 		private decimal? GetIur(Chemical chemical)

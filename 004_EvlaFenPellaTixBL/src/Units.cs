@@ -9,14 +9,14 @@ namespace EvlaFen.PellaTix.BL
     public class Units
     {
         /// <summary>
-        /// Builds a bulk unit from the first default mass, time and length units; First throws if
-        /// any list has no default.
+        /// Builds a soil-gas concentration unit from the first default mass, time and length
+        /// units; First throws if any list has no default.
         /// </summary>
         public static Unit GetDefaultUnit()
         {
             var unit = new Unit();
             unit.IsDefault = true;
-            unit.MeasurementType = MeasurementTypes.Bulk;
+            unit.MeasurementType = MeasurementTypes.SoilGasConcentration;
             unit.MassUnitType = MassUnit.MassUnits.First(u => u.IsDefault);
             unit.TimeUnitType = TimeUnit.TimeUnits.First(u => u.IsDefault);
             unit.LengthUnitType = LengthUnit.LengthUnits.First(u => u.IsDefault);
