@@ -9,9 +9,5 @@ namespace EvlaFen.Common.BL.BO
         Between2_5And4,
         Between4And9,
         MoreThan9,
-        shallow = LessThan2_5,
-        deep = Between2_5And4,
-        infinite = Between4And9,
-        All = MoreThan9,
     }
 }

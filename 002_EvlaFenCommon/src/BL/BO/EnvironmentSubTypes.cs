@@ -12,12 +12,5 @@ namespace EvlaFen.Common.BL.BO
         MainlyIndoor = 4,
         IndoorOutdoor = 5,
         MainlyOutdoor = 6,
-        Residential0to1 = Baby,
-        Residential1to2 = Teenager,
-        Residential = Adult,
-        ResidentialOver2 = Senior,
-        Sedentary = MainlyIndoor,
-        Average = IndoorOutdoor,
-        Intense = MainlyOutdoor,
     }
 }

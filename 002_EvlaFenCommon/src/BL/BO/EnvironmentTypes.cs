@@ -8,8 +8,5 @@ namespace EvlaFen.Common.BL.BO
         Residential = 0,
         Recreational,
         IndustrialCommercial,
-        Home = Residential,
-        Industrial = IndustrialCommercial,
-        OutdoorIndustrial = IndustrialCommercial,
     }
 }

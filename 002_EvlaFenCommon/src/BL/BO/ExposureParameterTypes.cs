@@ -12,17 +12,5 @@ namespace EvlaFen.Common.BL.BO
         TempoMediazioneNonCancerogene,
         TempoMediazioneCancerogene,
         AdafSostanzeCancerogeneMutagene,
-        EPCi = FrequenzaGiornalieraEsposizioneIndoor,
-        Efg = FrequenzaGiornalieraEsposizioneIndoor,
-        EPCo = FrequenzaGiornalieraEsposizioneOutdoor,
-        Efg_outdoor = FrequenzaGiornalieraEsposizioneOutdoor,
-        Ef = FrequenzaEsposizione,
-        Ed = DurataEsposizione,
-        Adaf = AdafSostanzeCancerogeneMutagene,
-        AdafFactor = AdafSostanzeCancerogeneMutagene,
-        Atc = TempoMediazioneCancerogene,
-        AverageTimeCarcinogenicity = TempoMediazioneCancerogene,
-        Atnc = TempoMediazioneNonCancerogene,
-        AverageTimeNonCarcinogenicity = TempoMediazioneNonCancerogene,
     }
 }

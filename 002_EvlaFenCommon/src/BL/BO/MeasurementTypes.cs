@@ -6,9 +6,6 @@ namespace EvlaFen.Common.BL.BO
     public enum MeasurementTypes
     {
         SoilGasConcentration,
-        Flux,
-        SI = Flux,
-        Metric = Flux,
-        Bulk = SoilGasConcentration,
+        Flux
     }
 }

@@ -12,10 +12,5 @@ namespace EvlaFen.Common.BL.BO
         LithologyRelated = 3,
         BiodegradationSoil = 4,
         BiodegradationSubslab = 5,
-        Groundwater = Subslab,
-        Clayllenous = DepthRelated,
-        SiltySilly = LithologyRelated,
-        Biodegradation = BiodegradationSoil,
-        BiodegradationUnderSlab = BiodegradationSubslab,
     }
 }

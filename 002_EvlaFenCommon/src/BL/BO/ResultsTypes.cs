@@ -8,7 +8,5 @@ namespace EvlaFen.Common.BL.BO
         NA = 0,
         Risk = 1,
         AcceptableC = 2,
-        Fori = Risk,
-        AcceptableConcentration = AcceptableC,
     }
 }

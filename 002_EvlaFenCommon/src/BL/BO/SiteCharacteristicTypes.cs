@@ -18,14 +18,6 @@ namespace EvlaFen.Common.BL.BO
         AthmosfericStabilityClass = 9,
 
         // Subslab
-        DispersionEnvironment = 10,
-        Area = IndoorFluxArea,
-        Volume = MoistureVolume,
-        AirChangeRate = AirChange,
-        AreaUsedForPopulationExposureCalculation = SourceSizeOnWindNormalDirection,
-        DistanceBetweenSourceAndPopulationUsedForDirectAdfCalculation = OffsiteReceptorDistance,
-        LEvaluation = SourceSizeOnWindNormalDirection,
-        DistanceIndoors = MixingAreaHeight,
-        BuildingWidth = OffsiteReceptorDistance,
+        DispersionEnvironment = 10
     }
 }

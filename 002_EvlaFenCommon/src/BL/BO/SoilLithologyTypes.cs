@@ -8,9 +8,6 @@ namespace EvlaFen.Common.BL.BO
     {
         Coarse = 0,
         VeryCoarse = 1,
-        Fine = 2,
-        clay = Coarse,
-        sand = VeryCoarse,
-        All = Fine,
+        Fine = 2
     }
 }
