@@ -1,4 +1,3 @@
-using EvlaFen.Common.BL.DAO;
 using System;
 
 namespace EvlaFen.Common.BL.BO

@@ -1,5 +1,3 @@
-using EvlaFen.Common.BL.DAO;
-
 namespace EvlaFen.Common.BL.BO
 {
     /// <summary>

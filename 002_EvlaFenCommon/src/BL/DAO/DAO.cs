@@ -1,3 +1,0 @@
-namespace EvlaFen.Common.BL.DAO
-{
-}
