@@ -209,7 +209,7 @@ namespace EvlaFen.Common.ExcelFiles
                 r = this.sheet.CreateRow(row - 1);
             }
 
-            var cell = r.GetCell(column - 1) as ICell;
+            var cell = r.GetCell(column - 1);
             if (cell == null)
             {
                 // New cells share their column's style, so a column's cells cost the workbook

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
 using System.IO;
-using PdfSharp = PdfSharpCore;
 using PdfSharpCore.Pdf;
 using PdfSharpCore.Drawing;
 using EvlaFen.Common.BL.BO;
@@ -45,7 +44,7 @@ namespace EvlaFen.Common.Export
             string tStr;
 
             PdfPage page = document.AddPage();
-            page.Orientation = PdfSharp.PageOrientation.Landscape;
+            page.Orientation = PdfSharpCore.PageOrientation.Landscape;
             page.Width = new XUnit(29, XGraphicsUnit.Centimeter);
             page.Height = new XUnit(20, XGraphicsUnit.Centimeter);
 
@@ -179,7 +178,7 @@ namespace EvlaFen.Common.Export
                     {
                         // new page
                         page = document.AddPage();
-                        page.Orientation = PdfSharp.PageOrientation.Landscape;
+                        page.Orientation = PdfSharpCore.PageOrientation.Landscape;
                         page.Width = new XUnit(29, XGraphicsUnit.Centimeter);
                         page.Height = new XUnit(20, XGraphicsUnit.Centimeter);
 
@@ -413,7 +412,7 @@ namespace EvlaFen.Common.Export
         /// Drawing state shared between CreateResultsPdf and ExportCallback. Because of this, an
         /// instance must not build two documents at once.
         /// </summary>
-        private PdfSharp.Drawing.XGraphics gfx;
+        private XGraphics gfx;
         private XFont font;
         private PdfDocument document;
         private XPen penBlackThin;
@@ -441,7 +440,7 @@ namespace EvlaFen.Common.Export
             document.Info.Title = docTitle;
 
             PdfPage page = document.AddPage();
-            page.Orientation = PdfSharp.PageOrientation.Landscape;
+            page.Orientation = PdfSharpCore.PageOrientation.Landscape;
             
             page.Width = new XUnit(29, XGraphicsUnit.Centimeter);
             page.Height = new XUnit(20, XGraphicsUnit.Centimeter);
@@ -458,7 +457,7 @@ namespace EvlaFen.Common.Export
                 firstPageLine1, 
                 font, 
                 XBrushes.Black,
-                new XRect(0, (double)page.Height.Value / 2 - 50, page.Width, 35),
+                new XRect(0, page.Height.Value / 2 - 50, page.Width, 35),
                 XStringFormats.Center
                 );
 
@@ -467,7 +466,7 @@ namespace EvlaFen.Common.Export
                 firstPageLine2, 
                 font, 
                 XBrushes.Black,
-                new XRect(0, (double)page.Height.Value / 2 - 10, page.Width, 35),
+                new XRect(0, page.Height.Value / 2 - 10, page.Width, 35),
                 XStringFormats.Center
                 );
 
@@ -488,7 +487,7 @@ namespace EvlaFen.Common.Export
                 dateEd,
                 font,
                 XBrushes.Black,
-                new XRect(0, (double)page.Height.Value - 30, page.Width, 15),
+                new XRect(0, page.Height.Value - 30, page.Width, 15),
                 XStringFormats.Center
                 );
 
