@@ -83,7 +83,7 @@ namespace EvlaFen.Fori.BL
             column.MemberName = "SamplePoint";
             // Sample point is optional per result, so the column can be hidden when it holds no
             // values rather than exported empty.
-            column.IsHideIfBlabk = true;
+            column.IsHideIfBlank = true;
             columns.Add(column);
 
             //Sample time
@@ -96,7 +96,7 @@ namespace EvlaFen.Fori.BL
             column.Width = 150;
             column.MemberName = "SampleTime";
             // Sample time is optional in the same way and can also be hidden when blank.
-            column.IsHideIfBlabk = true;
+            column.IsHideIfBlank = true;
             columns.Add(column);
 
             //Chemical air concentration
@@ -237,7 +237,7 @@ namespace EvlaFen.Fori.BL
             column.HeaderTextMultiline = Texts.Get("Fori.Results.IndustrialRisk.SamplePointMulti");
             column.Width = 127;
             column.MemberName = "SamplePoint";
-            column.IsHideIfBlabk = true;
+            column.IsHideIfBlank = true;
             columns.Add(column);
 
             //Sample time
@@ -246,7 +246,7 @@ namespace EvlaFen.Fori.BL
             column.HeaderTextMultiline = Texts.Get("Fori.Results.IndustrialRisk.SampleDateMulti");
             column.Width = 150;
             column.MemberName = "SampleTime";
-            column.IsHideIfBlabk = true;
+            column.IsHideIfBlank = true;
             columns.Add(column);
 
             //Chemical air concentration

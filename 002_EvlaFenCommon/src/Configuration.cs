@@ -200,58 +200,58 @@ namespace EvlaFen.Common
                 TableOperation operation;
 
                 operation = TableOperation.Retrieve<ConfigItem>("Config", "AzureUrlService");
-                var task = tableConfig.ExecuteAsync(operation);
-                task.Wait();
-                azureServiceUrl = (task?.Result?.Result as ConfigItem)?.Value;
+                var serviceUrlTask = tableConfig.ExecuteAsync(operation);
+                serviceUrlTask.Wait();
+                azureServiceUrl = (serviceUrlTask?.Result?.Result as ConfigItem)?.Value;
 
                 operation = TableOperation.Retrieve<ConfigItem>("Config", "AzureUrlRegister");
-                var task2 = tableConfig.ExecuteAsync(operation);
-                task2.Wait();
-                azureServiceUrlActivation = (task2?.Result?.Result as ConfigItem)?.Value;
+                var activationUrlTask = tableConfig.ExecuteAsync(operation);
+                activationUrlTask.Wait();
+                azureServiceUrlActivation = (activationUrlTask?.Result?.Result as ConfigItem)?.Value;
 
                 operation = TableOperation.Retrieve<ConfigItem>("Config", "AzureUrlTest");
-                var task5 = tableConfig.ExecuteAsync(operation);
-                task5.Wait();
-                azureServiceUrlTest = (task5?.Result?.Result as ConfigItem)?.Value;
+                var testUrlTask = tableConfig.ExecuteAsync(operation);
+                testUrlTask.Wait();
+                azureServiceUrlTest = (testUrlTask?.Result?.Result as ConfigItem)?.Value;
 
                 operation = TableOperation.Retrieve<ConfigItem>("Config", "AzureUrlBroadcast");
-                var task6 = tableConfig.ExecuteAsync(operation);
-                task6.Wait();
-                azureServiceUrlBroadcast = (task6?.Result?.Result as ConfigItem)?.Value;
+                var broadcastUrlTask = tableConfig.ExecuteAsync(operation);
+                broadcastUrlTask.Wait();
+                azureServiceUrlBroadcast = (broadcastUrlTask?.Result?.Result as ConfigItem)?.Value;
 
                 operation = TableOperation.Retrieve<ConfigItem>("Config", "ConfigUrlSettings");
-                var task3 = tableConfig.ExecuteAsync(operation);
-                task3.Wait();
+                var settingsUrlTask = tableConfig.ExecuteAsync(operation);
+                settingsUrlTask.Wait();
 
                 operation = TableOperation.Retrieve<ConfigItem>("Config", "DocsUrlRegistrationGuideITA");
-                var task7 = tableConfig.ExecuteAsync(operation);
-                task7.Wait();
-                docsRegistrationGuideIta = (task7?.Result?.Result as ConfigItem)?.Value;
+                var registrationGuideItaTask = tableConfig.ExecuteAsync(operation);
+                registrationGuideItaTask.Wait();
+                docsRegistrationGuideIta = (registrationGuideItaTask?.Result?.Result as ConfigItem)?.Value;
 
                 operation = TableOperation.Retrieve<ConfigItem>("Config", "DocsUrlRegistrationGuideENG");
-                var task8 = tableConfig.ExecuteAsync(operation);
-                task8.Wait();
-                docsRegistrationGuideEng = (task8?.Result?.Result as ConfigItem)?.Value;
+                var registrationGuideEngTask = tableConfig.ExecuteAsync(operation);
+                registrationGuideEngTask.Wait();
+                docsRegistrationGuideEng = (registrationGuideEngTask?.Result?.Result as ConfigItem)?.Value;
 
                 operation = TableOperation.Retrieve<ConfigItem>("Config", "DocsUrlReleaseNotesITA");
-                var task9 = tableConfig.ExecuteAsync(operation);
-                task9.Wait();
-                docsReleaseNotesIta = (task9?.Result?.Result as ConfigItem)?.Value;
+                var releaseNotesItaTask = tableConfig.ExecuteAsync(operation);
+                releaseNotesItaTask.Wait();
+                docsReleaseNotesIta = (releaseNotesItaTask?.Result?.Result as ConfigItem)?.Value;
 
                 operation = TableOperation.Retrieve<ConfigItem>("Config", "DocsUrlReleaseNotesENG");
-                var task10 = tableConfig.ExecuteAsync(operation);
-                task10.Wait();
-                docsReleaseNotesEng = (task10?.Result?.Result as ConfigItem)?.Value;
+                var releaseNotesEngTask = tableConfig.ExecuteAsync(operation);
+                releaseNotesEngTask.Wait();
+                docsReleaseNotesEng = (releaseNotesEngTask?.Result?.Result as ConfigItem)?.Value;
 
                 operation = TableOperation.Retrieve<ConfigItem>("Config", "DocsUrlUserManualITA");
-                var task11 = tableConfig.ExecuteAsync(operation);
-                task11.Wait();
-                docsUsersManualIta = (task11?.Result?.Result as ConfigItem)?.Value;
+                var usersManualItaTask = tableConfig.ExecuteAsync(operation);
+                usersManualItaTask.Wait();
+                docsUsersManualIta = (usersManualItaTask?.Result?.Result as ConfigItem)?.Value;
 
                 operation = TableOperation.Retrieve<ConfigItem>("Config", "DocsUrlUserManualENG");
-                var task12 = tableConfig.ExecuteAsync(operation);
-                task12.Wait();
-                docsUsersManualEng = (task12?.Result?.Result as ConfigItem)?.Value;
+                var usersManualEngTask = tableConfig.ExecuteAsync(operation);
+                usersManualEngTask.Wait();
+                docsUsersManualEng = (usersManualEngTask?.Result?.Result as ConfigItem)?.Value;
             } catch ( Exception ex ) {
                 Logging.LogError(new LogException(ex).GetLogMessage());
                 throw new UserMessageException("Errore nella lettura delle configurazioni dell'applicazione.");

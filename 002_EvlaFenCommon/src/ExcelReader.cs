@@ -293,7 +293,7 @@ namespace EvlaFen.Common
             var exparams = new List<ExposureParameter>();
             excel.SetWorksheet("Parametri Esposizione");
             int emptyRows = 0;
-            decimal xx;
+            decimal parsedValue;
             int i = 0;
 
             while (emptyRows < 5)
@@ -338,10 +338,10 @@ namespace EvlaFen.Common
 
                 // Column E acts as the filter: rows whose E cell does not parse as a number, such
                 // as headers, are skipped entirely.
-                if (decimal.TryParse(valBaby.ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx))
+                if (decimal.TryParse(valBaby.ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out parsedValue))
                 {
                     // The type comes from the symbol in column B, not from the description.
-                    extype = EnumString.GetExposureParametercTypesBySymbol(symbol as string);
+                    extype = EnumString.GetExposureParameterTypesBySymbol(symbol as string);
 
                     var item = new ExposureParameter();
                     item.ExposureParameterType = extype;
@@ -351,10 +351,10 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.Residential;
                     item.EnvironmentSubtype = EnvironmentSubTypes.Baby;
-                    // When a cell fails to parse, TryParse leaves xx at 0. A non-numeric cell in F
-                    // to O therefore becomes a value of 0 rather than skipping the row.
-                    decimal.TryParse(values[4].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
-                    item.Value = xx;
+                    // When a cell fails to parse, TryParse leaves parsedValue at 0. A non-numeric cell
+                    // in F to O therefore becomes a value of 0 rather than skipping the row.
+                    decimal.TryParse(values[4].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out parsedValue);
+                    item.Value = parsedValue;
                     exparams.Add(item);
 
                     item = new ExposureParameter();
@@ -365,8 +365,8 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.Residential;
                     item.EnvironmentSubtype = EnvironmentSubTypes.Teenager;
-                    decimal.TryParse(values[5].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
-                    item.Value = xx;
+                    decimal.TryParse(values[5].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out parsedValue);
+                    item.Value = parsedValue;
                     exparams.Add(item);
 
                     item = new ExposureParameter();
@@ -377,8 +377,8 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.Residential;
                     item.EnvironmentSubtype = EnvironmentSubTypes.Adult;
-                    decimal.TryParse(values[6].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
-                    item.Value = xx;
+                    decimal.TryParse(values[6].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out parsedValue);
+                    item.Value = parsedValue;
                     exparams.Add(item);
 
                     item = new ExposureParameter();
@@ -389,8 +389,8 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.Residential;
                     item.EnvironmentSubtype = EnvironmentSubTypes.Senior;
-                    decimal.TryParse(values[7].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
-                    item.Value = xx;
+                    decimal.TryParse(values[7].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out parsedValue);
+                    item.Value = parsedValue;
                     exparams.Add(item);
 
                     item = new ExposureParameter();
@@ -401,8 +401,8 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.Recreational;
                     item.EnvironmentSubtype = EnvironmentSubTypes.Baby;
-                    decimal.TryParse(values[8].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
-                    item.Value = xx;
+                    decimal.TryParse(values[8].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out parsedValue);
+                    item.Value = parsedValue;
                     exparams.Add(item);
 
                     item = new ExposureParameter();
@@ -413,8 +413,8 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.Recreational;
                     item.EnvironmentSubtype = EnvironmentSubTypes.Teenager;
-                    decimal.TryParse(values[9].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
-                    item.Value = xx;
+                    decimal.TryParse(values[9].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out parsedValue);
+                    item.Value = parsedValue;
                     exparams.Add(item);
 
                     item = new ExposureParameter();
@@ -425,8 +425,8 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.Recreational;
                     item.EnvironmentSubtype = EnvironmentSubTypes.Adult;
-                    decimal.TryParse(values[10].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
-                    item.Value = xx;
+                    decimal.TryParse(values[10].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out parsedValue);
+                    item.Value = parsedValue;
                     exparams.Add(item);
 
                     item = new ExposureParameter();
@@ -437,8 +437,8 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.Recreational;
                     item.EnvironmentSubtype = EnvironmentSubTypes.Senior;
-                    decimal.TryParse(values[11].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
-                    item.Value = xx;
+                    decimal.TryParse(values[11].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out parsedValue);
+                    item.Value = parsedValue;
                     exparams.Add(item);
 
                     item = new ExposureParameter();
@@ -449,8 +449,8 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.IndustrialCommercial;
                     item.EnvironmentSubtype = EnvironmentSubTypes.MainlyIndoor;
-                    decimal.TryParse(values[12].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
-                    item.Value = xx;
+                    decimal.TryParse(values[12].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out parsedValue);
+                    item.Value = parsedValue;
                     exparams.Add(item);
 
                     item = new ExposureParameter();
@@ -461,8 +461,8 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.IndustrialCommercial;
                     item.EnvironmentSubtype = EnvironmentSubTypes.IndoorOutdoor;
-                    decimal.TryParse(values[13].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
-                    item.Value = xx;
+                    decimal.TryParse(values[13].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out parsedValue);
+                    item.Value = parsedValue;
                     exparams.Add(item);
 
                     item = new ExposureParameter();
@@ -473,8 +473,8 @@ namespace EvlaFen.Common
                     item.Unit = unit.ToString().Trim().Replace("\r", "").Replace("\n", "|");
                     item.Environment = EnvironmentTypes.IndustrialCommercial;
                     item.EnvironmentSubtype = EnvironmentSubTypes.MainlyOutdoor;
-                    decimal.TryParse(values[14].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out xx);
-                    item.Value = xx;
+                    decimal.TryParse(values[14].ToString().Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out parsedValue);
+                    item.Value = parsedValue;
                     exparams.Add(item);
 
                 }
@@ -652,7 +652,7 @@ namespace EvlaFen.Common
         {
             var excel = ExcelReaderManager.GetReader(fileName);
 
-            List<SiteCharacteristics> thresholdValues = new List<SiteCharacteristics>();
+            List<SiteCharacteristics> siteCharacteristics = new List<SiteCharacteristics>();
 
             int itemsLoaded = 0;
             int emptyRows;
@@ -719,7 +719,7 @@ namespace EvlaFen.Common
                     item.Symbol = symbol;
                     item.Unit = unit;
 
-                    thresholdValues.Add(item);
+                    siteCharacteristics.Add(item);
 
                     item = new SiteCharacteristics();
                     item.Location = LocationTypes.Indoor;
@@ -729,7 +729,7 @@ namespace EvlaFen.Common
                     item.Symbol = symbol;
                     item.Unit = unit;
 
-                    thresholdValues.Add(item);
+                    siteCharacteristics.Add(item);
 
                     item = new SiteCharacteristics();
                     item.Location = LocationTypes.Indoor;
@@ -739,7 +739,7 @@ namespace EvlaFen.Common
                     item.Symbol = symbol;
                     item.Unit = unit;
 
-                    thresholdValues.Add(item);
+                    siteCharacteristics.Add(item);
                 }
             }
 
@@ -794,7 +794,7 @@ namespace EvlaFen.Common
                     item1.Symbol = symbol;
                     item1.Unit = unit;
 
-                    thresholdValues.Add(item1);
+                    siteCharacteristics.Add(item1);
 
                 }
             }
@@ -839,7 +839,7 @@ namespace EvlaFen.Common
                     item2.Symbol = symbol;
                     item2.Unit = unit;
 
-                    thresholdValues.Add(item2);
+                    siteCharacteristics.Add(item2);
 
                 }
                 else if (valueOffsiteOutdoor is string)
@@ -861,12 +861,12 @@ namespace EvlaFen.Common
                     item2.Symbol = symbol;
                     item2.Unit = unit;
 
-                    thresholdValues.Add(item2);
+                    siteCharacteristics.Add(item2);
                 }
             }
 
 
-            return thresholdValues.ToArray();
+            return siteCharacteristics.ToArray();
         }
 
         /// <summary>

@@ -70,12 +70,12 @@ namespace EvlaFen.Common
       if (localMachine_Software.GetSubKeyNames().Count(i => i == RegistryFolderName) > 0)
         _MachineFolder = localMachine_Software.OpenSubKey(RegistryFolderName, false);
 
-      RegistryKey localMachine_Soft;
+      RegistryKey localMachine_Wow6432Node;
       if (_MachineFolder == null)
       {
-        localMachine_Soft = localMachine_Software.OpenSubKey("WOW6432Node", false);
-        _MachineFolder = localMachine_Soft?.OpenSubKey(RegistryFolderName, false);
-        localMachine_Soft?.Close();
+        localMachine_Wow6432Node = localMachine_Software.OpenSubKey("WOW6432Node", false);
+        _MachineFolder = localMachine_Wow6432Node?.OpenSubKey(RegistryFolderName, false);
+        localMachine_Wow6432Node?.Close();
 
 
         if (_MachineFolder == null)
@@ -98,14 +98,14 @@ namespace EvlaFen.Common
       currentUser_Software.Close();
 
       // Must follow the assignment above, because it writes into the user folder.
-      PrepolulateUsersSettings();
+      PrepopulateUsersSettings();
     }
 
     /// <summary>
     /// Copies each Excel input setting from the machine folder only where the user has none and
     /// the machine folder has one. Existing user values are never overwritten.
     /// </summary>
-    private void PrepolulateUsersSettings()
+    private void PrepopulateUsersSettings()
     {
       //********** setting initial values ***********
       foreach (string i in new string[] { RegKey_InputExcel_Alphas, RegKey_InputExcel_Exposures, RegKey_InputExcel_ExtraData, RegKey_InputExcel_IssInail, RegKey_InputExcel_SiteChars, RegKey_InputExcel_Thresholds, RegKey_InputExcel_Translations })

@@ -108,9 +108,9 @@ namespace EvlaFen.PellaTix.BL
             c.HeaderTextMultiline = Texts.Get("PellaTix.Results.ResidentialRisk.SamplePointMulti");
             c.Width = 127;
             c.MemberName = "SamplePoint";
-            // Sample point and date are flagged with IsHideIfBlabk, so their display depends on
+            // Sample point and date are flagged with IsHideIfBlank, so their display depends on
             // whether the data holds values. The concentration and result columns never set it.
-            c.IsHideIfBlabk = true;
+            c.IsHideIfBlank = true;
             columns.Add(c);
 
             c = new ColumnFormat();
@@ -118,7 +118,7 @@ namespace EvlaFen.PellaTix.BL
             c.HeaderTextMultiline = Texts.Get("PellaTix.Results.ResidentialRisk.SampleDateMulti");
             c.Width = 150;
             c.MemberName = "SampleTime";
-            c.IsHideIfBlabk = true;
+            c.IsHideIfBlank = true;
             columns.Add(c);
 
             c = new ColumnFormat();
@@ -245,7 +245,7 @@ namespace EvlaFen.PellaTix.BL
             c.HeaderTextMultiline = Texts.Get("PellaTix.Results.ResidentialAcceptableC.SamplePointMulti");
             c.Width = 127;
             c.MemberName = "SamplePoint";
-            c.IsHideIfBlabk = true;
+            c.IsHideIfBlank = true;
             columns.Add(c);
 
             c = new ColumnFormat();
@@ -253,7 +253,7 @@ namespace EvlaFen.PellaTix.BL
             c.HeaderTextMultiline = Texts.Get("PellaTix.Results.ResidentialAcceptableC.SampleDateMulti");
             c.Width = 150;
             c.MemberName = "SampleTime";
-            c.IsHideIfBlabk = true;
+            c.IsHideIfBlank = true;
             columns.Add(c);
 
             c = new ColumnFormat();
@@ -312,7 +312,7 @@ namespace EvlaFen.PellaTix.BL
             c.HeaderTextMultiline = Texts.Get("PellaTix.Results.IndustrialRisk.SamplePointMulti");
             c.Width = 127;
             c.MemberName = "SamplePoint";
-            c.IsHideIfBlabk = true;
+            c.IsHideIfBlank = true;
             columns.Add(c);
 
             c = new ColumnFormat();
@@ -320,7 +320,7 @@ namespace EvlaFen.PellaTix.BL
             c.HeaderTextMultiline = Texts.Get("PellaTix.Results.IndustrialRisk.SampleDateMulti");
             c.Width = 150;
             c.MemberName = "SampleTime";
-            c.IsHideIfBlabk = true;
+            c.IsHideIfBlank = true;
             columns.Add(c);
 
             c = new ColumnFormat();
@@ -450,7 +450,7 @@ namespace EvlaFen.PellaTix.BL
             c.HeaderTextMultiline = Texts.Get("PellaTix.Results.IndustrialAcceptableC.SamplePointMulti");
             c.Width = 127;
             c.MemberName = "SamplePoint";
-            c.IsHideIfBlabk = true;
+            c.IsHideIfBlank = true;
             columns.Add(c);
 
             c = new ColumnFormat();
@@ -458,7 +458,7 @@ namespace EvlaFen.PellaTix.BL
             c.HeaderTextMultiline = Texts.Get("PellaTix.Results.IndustrialAcceptableC.SampleDateMulti");
             c.Width = 150;
             c.MemberName = "SampleTime";
-            c.IsHideIfBlabk = true;
+            c.IsHideIfBlank = true;
             columns.Add(c);
 
             c = new ColumnFormat();

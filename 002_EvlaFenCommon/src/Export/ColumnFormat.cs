@@ -13,7 +13,7 @@ namespace EvlaFen.Common.Export
     public decimal? MultiplyFactor { get; set; }
     public string DisplayFormat { get; set; }
     public string ErrorCondition { get; set; }
-    public bool IsHideIfBlabk { get; set; }
+    public bool IsHideIfBlank { get; set; }
 
     /// <summary>
     /// ErrorCondition is a property path to a bool, and a leading "!" inverts it. Null or non-bool
@@ -50,9 +50,9 @@ namespace EvlaFen.Common.Export
         type = item.GetType();
       }
 
-      string[] proppertiesArray = (memberName != null ? memberName : MemberName).Split('.');
+      string[] propertiesArray = (memberName != null ? memberName : MemberName).Split('.');
       object objectValue = item;
-      for (int i = 0; i < proppertiesArray.Length; i++)
+      for (int i = 0; i < propertiesArray.Length; i++)
       {
         if (objectValue != null)
           try
@@ -60,7 +60,7 @@ namespace EvlaFen.Common.Export
             // Only the first step uses the supplied type, which a null from the caller has made
             // the item's own type.
             Type useType = i == 0 ? type : objectValue.GetType();
-            objectValue = useType.GetProperty(proppertiesArray[i]).GetValue(objectValue);
+            objectValue = useType.GetProperty(propertiesArray[i]).GetValue(objectValue);
           }
           catch
           {

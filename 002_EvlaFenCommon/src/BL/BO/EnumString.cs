@@ -166,7 +166,7 @@ namespace EvlaFen.Common.BL.BO
         {
             return _SiteCharacteristicTypesSymbols.First(d => d.Value == text.ToLower()).Key;
         }
-        public static ExposureParameterTypes GetExposureParametercTypesBySymbol(string text)
+        public static ExposureParameterTypes GetExposureParameterTypesBySymbol(string text)
         {
             return _ExposureParameterTypesSymbols.First(d => d.Value == text.ToLower()).Key;
         }

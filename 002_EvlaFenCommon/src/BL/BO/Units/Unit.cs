@@ -56,10 +56,10 @@ namespace EvlaFen.Common.BL.BO.Units
         public Unit()
         { }
 
-        public Unit(MassUnit massUnit, LengthUnit lenghtUnit, TimeUnit timeUnit, MeasurementTypes measurementType)
+        public Unit(MassUnit massUnit, LengthUnit lengthUnit, TimeUnit timeUnit, MeasurementTypes measurementType)
         {
             MassUnitType = massUnit;
-            LengthUnitType = lenghtUnit;
+            LengthUnitType = lengthUnit;
             TimeUnitType = timeUnit;
             MeasurementType = measurementType;
         }
