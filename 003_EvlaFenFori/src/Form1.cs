@@ -47,7 +47,7 @@ namespace EvlaFen.Fori
             catch { }
             // Only 0..3 is accepted. A missing, unreadable or out-of-range value becomes Error and
             // is written back, so the next start finds a valid value.
-            if (loggingLevel == null || loggingLevel < 0 || loggingLevel > 3)
+            if (loggingLevel == null || loggingLevel < (int)Logging.LogLevelTypes.None || loggingLevel > (int)Logging.LogLevelTypes.Info)
             {
                 // Setting default logging level
                 Logging.LogLevel = Logging.LogLevelTypes.Error;
@@ -56,7 +56,7 @@ namespace EvlaFen.Fori
             else
             {
                 // Setting Logging level
-                Logging.LogLevel = (Logging.LogLevelTypes)(int)loggingLevel;
+                Logging.LogLevel = (Logging.LogLevelTypes)loggingLevel;
             }
 
             Logging.LogTrace("PellaTix: Application startup");
