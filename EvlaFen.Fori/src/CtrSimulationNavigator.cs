@@ -437,6 +437,10 @@ namespace EvlaFen.Fori
         /// </summary>
         private void RefreshResultsGrid()
         {
+            // Mono paints from the first column shown, which clearing the columns leaves where it
+            // was scrolled to; moving to the first cell scrolls it back.
+            if (gridResults.Rows.Count > 0)
+                gridResults.CurrentCell = gridResults[0, 0];
             gridResults.Rows.Clear();
             gridResults.Columns.Clear();
             if (_Results.Length == 0)

@@ -202,6 +202,11 @@ namespace EvlaFen.Tests
       Assert.Null(excel.GetValues(3, 1)[0]);
       UiTest.Answering(() => { navigator.ExportResults(pdfFile, true); WaitForWorker(navigator); });
       Assert.StartsWith("%PDF", File.ReadAllText(pdfFile).Substring(0, 4));
+
+      // A new project after the grid is scrolled to its last column paints an empty grid.
+      results.CurrentCell = results.Rows[0].Cells[results.Columns.Count - 1];
+      navigator.NewSimulation();
+      results.DrawToBitmap(new System.Drawing.Bitmap(results.Width, results.Height), results.ClientRectangle);
     }
 
     [Fact]
